@@ -1,0 +1,17 @@
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class failureAnimEnd : StateMachineBehaviour {
+
+	public override void OnStateEnter(Animator animator,AnimatorStateInfo stateInfo, int layerIndex){
+        Debug.Log("OnStateEnter");
+	}
+
+	/// <summary>
+	/// Loads the failure scene when the animator leaves the state this behaviour is attached to.
+	/// </summary>
+	public  override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex){
+        Debug.Log("OnStateExit >>>>>>>>>");
+        SceneManager.LoadScene("scan_failure");		
+	}
+}
