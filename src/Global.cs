@@ -18,10 +18,18 @@ public class Global {
 
 	//request url
 
-	public static string zendenixAPI = "https://api.arapp.example/api";
-	public static string domain = "https://ar.arapp.example";
+	public static string zendenixAPI = atServer("https://api.arapp.example/api");
+	public static string domain = atServer("https://ar.arapp.example");
 
-	public static string get_session_url = "https://dev.arapp.example:20011";
+	public static string get_session_url = atServer("https://dev.arapp.example:20011");
+
+	/// <summary>
+	/// When AR_SERVER (for example http://127.0.0.1:5080) is set, it takes the place of the scheme and host.
+	/// </summary>
+	static string atServer(string url) {
+		string server = System.Environment.GetEnvironmentVariable("AR_SERVER");
+		return string.IsNullOrEmpty(server) ? url : server + new System.Uri(url).AbsolutePath.TrimEnd('/');
+	}
 	//登录
 	public static string login_phone_url = domain + "/login";
 	public static string login_wechat_url = domain + "/login/weixin";
