@@ -20,10 +20,10 @@ public static class Stage {
 
 	public static GameObject Canvas;
 
-	/// <summary>A fresh engine and server world, the alert prefabs and a "Canvas".</summary>
-	public static void Reset() {
+	/// <summary>A fresh engine (and server world), the alert prefabs and a "Canvas".</summary>
+	public static void Reset(bool world = true) {
 		Host.Reset();
-		Server.ResetWorld();
+		if (world) Server.ResetWorld();
 		lock (Server.Printed) Server.Printed.Clear();
 		AlertPrefab("AlertView", true, true);
 		AlertPrefab("NewAlertView", false, false);
@@ -77,6 +77,24 @@ public static class Stage {
 	public static AlertViewController[] Alerts { get { return Canvas.GetComponentsInChildren<AlertViewController>(); } }
 
 	public static string LastAlert { get { return Alerts.Last().msgLabel.GetComponent<Text>().text; } }
+
+	/// <summary>Waits until count alerts are up and the last one shows its message; returns that message.</summary>
+	public static string AlertShown(int count = 1) {
+		Wait(() => Alerts.Length >= count && LastAlert.Length > 0);
+		return LastAlert;
+	}
+
+	/// <summary>The objects of the login scene that LoginScript reads.</summary>
+	public static LoginScript LoginScene() {
+		Obj("wechatBtn");
+		GameObject go = Obj("LoginScript");
+		go.AddComponent<cn.sharesdk.unity3d.ShareSDK>();
+		Audio(go);
+		LoginScript login = go.AddComponent<LoginScript>();
+		login.username = Add<InputField>("username");
+		login.password = Add<InputField>("password");
+		return login;
+	}
 
 	/// <summary>Signs in on the server stand-in as the game does and keeps the session cookie in PlayerPrefs.</summary>
 	public static void SignIn(string phone = "13800000000", string password = "123456") {
