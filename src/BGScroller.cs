@@ -24,7 +24,7 @@ public class BGScroller : MonoBehaviour {
 
 		// When both sizes are set, this X branch runs last and its position wins for the frame.
 		if (tileSizeX != 0) {
-			float newPostion = Mathf.Repeat(Time.time * scrollSpeed,tileSizeX);
+			float newPostion = Mathf.Repeat(Time.time * scrollSpeed,Mathf.Abs(tileSizeX));
 			// The sign of tileSizeX picks the direction.
 			if (tileSizeX > 0) {
 				transform.position = startPosition + Vector3.left * newPostion;
