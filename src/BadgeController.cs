@@ -120,6 +120,13 @@ public class BadgeController : MonoBehaviour {
     }
 
 	public void badgeOnClick(System.Object sender, EventArgs e) {
+		// sender is the BadgeItem that raised the event in itemDidClick.
+		BadgeItem bi = (BadgeItem)sender;
+		OpenBadgeDescription(bi.itemName, bi.description, bi.icon);
+	}
+
+	public void OpenBadgeDescription(string name, string description, Sprite icon)
+	{
 		
 
 		GameObject gIcon = badgeDescView.transform.Find ("Image").gameObject;
@@ -127,12 +134,9 @@ public class BadgeController : MonoBehaviour {
 		GameObject gDesc = badgeDescView.transform.Find ("badgeDescription").gameObject;
 		GameObject gClose = badgeDescView.transform.Find ("Button").gameObject;
 
-		// sender is the BadgeItem that raised the event in itemDidClick.
-		BadgeItem bi = (BadgeItem)sender;
-
-		gIcon.GetComponent<Image> ().sprite = bi.icon;
-		gName.GetComponent<Text> ().text = bi.itemName;
-		gDesc.GetComponent<Text> ().text = bi.description;
+		gIcon.GetComponent<Image> ().sprite = icon;
+		gName.GetComponent<Text> ().text = name;
+		gDesc.GetComponent<Text> ().text = description;
 
 		// A zero duration snaps the panel and its children closed, so every open replays from the
 		// same start.
@@ -153,11 +157,6 @@ public class BadgeController : MonoBehaviour {
 			gClose.transform.DOScale(new Vector3(0.69f, 0.69f, 0.69f), animDuration).SetEase(Ease.InBack);
 		};
 	
-	}
-
-	public void OpenBadgeDescription(string name, string description, Sprite icon)
-	{
-
 	}
 
 	public void CloseBadgeDescription()
