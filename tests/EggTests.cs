@@ -5,15 +5,13 @@ using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class EggTests : IDisposable {
+public class EggTests {
 	// The server's clock runs with the simulated time, so an egg hatches on both sides together.
 	public EggTests() {
 		Stage.Reset();
 		DateTimeOffset start = DateTimeOffset.UtcNow;
 		Server.Clock = () => start.AddSeconds(Time.time);
 	}
-
-	public void Dispose() { Server.Clock = () => DateTimeOffset.UtcNow; }
 
 	// The egg list: a tile template (name, time, status, egg image, background, button), content, alertView, bottomInfo.
 	static BoxListController List() {

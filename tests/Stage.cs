@@ -24,6 +24,8 @@ public static class Stage {
 	public static void Reset(bool world = true) {
 		Host.Reset();
 		if (world) Server.ResetWorld();
+		Server.Clock = () => DateTimeOffset.UtcNow;
+		Server.Random = new System.Random();
 		lock (Server.Printed) Server.Printed.Clear();
 		AlertPrefab("AlertView", true, true);
 		AlertPrefab("NewAlertView", false, false);
