@@ -80,9 +80,9 @@ public static class Stage {
 
 	public static string LastAlert { get { return Alerts.Last().msgLabel.GetComponent<Text>().text; } }
 
-	/// <summary>Waits until count alerts are up and the last one shows its message; returns that message.</summary>
+	/// <summary>Waits until count alerts are up, no loading view, and the last shows its message; returns that message.</summary>
 	public static string AlertShown(int count = 1) {
-		Wait(() => Alerts.Length >= count && LastAlert.Length > 0);
+		Wait(() => Alerts.Length >= count && LastAlert.Length > 0 && !Alerts.Any(a => a.name == "LoadingView(Clone)"));
 		return LastAlert;
 	}
 
