@@ -28,9 +28,7 @@ public class BagTests {
 		BagController bag = Stage.Add<BagController>("Bag");
 		bag.item = row;
 		bag.content = Content();
-		bag.loadNewScene = Stage.Obj("load");
-		bag.loadNewScene.AddComponent<LoadNewScene>();
-		Stage.Audio(bag.loadNewScene);
+		bag.loadNewScene = Stage.Loader();
 		return bag;
 	}
 

@@ -137,8 +137,7 @@ public class FightTests {
 		it.slider = Stage.Add<Slider>("bar", it.gameObject);
 		rc.spritePrefab = it.gameObject;
 		rc.winTitle = Stage.Sprite("win"); rc.loseTitle = Stage.Sprite("lose");
-		rc.loadNewScene = Stage.Audio(Stage.Obj("LoadNewScene")).gameObject;
-		rc.loadNewScene.AddComponent<LoadNewScene>();
+		rc.loadNewScene = Stage.Loader();
 	}
 
 	void Ready() {

@@ -17,22 +17,12 @@ public class LoginTests {
 		Stage.Reset();
 		Host.RegisterScene("login", () => {
 			Stage.Canvas = Stage.Obj("Canvas");
-			GameObject go = Stage.Obj("Login");
-			go.AddComponent<ShareSDK>();
-			Stage.Audio(go);
-			login = go.AddComponent<LoginScript>();
-			login.username = Stage.Add<InputField>("username");
-			login.password = Stage.Add<InputField>("password");
-			wechatBtn = Stage.Obj("wechatBtn");
+			login = Stage.LoginScene();
+			wechatBtn = GameObject.Find("wechatBtn");
 		});
 		Host.RegisterScene("main", () => {
 			Stage.Canvas = Stage.Obj("Canvas");
-			main = Stage.Add<MainScript>("Main");
-			main.icon = Stage.Add<Image>("icon").gameObject;
-			main.nameLabel = Stage.Add<Text>("name").gameObject;
-			main.freeButton = new[] { Stage.Add<Button>("shop").gameObject, Stage.Add<Button>("fight").gameObject };
-			main.freeText = Stage.Obj("freeText");
-			main.freeText.SetActive(false);
+			main = Stage.MainScene();
 		});
 	}
 

@@ -14,17 +14,6 @@ public class MainTests {
 		foreach (string n in names) Host.RegisterScene(n, () => loaded.Add(n));
 	}
 
-	static MainScript Menu() {
-		MainScript main = Stage.Add<MainScript>("Main");
-		main.icon = Stage.Add<Image>("icon", main.gameObject).gameObject;
-		main.nameLabel = Stage.Add<Text>("name", main.gameObject).gameObject;
-		main.freeButton = new GameObject[0];
-		main.freeText = Stage.Obj("freeText", main.gameObject);
-		main.settingAlert = Stage.Obj("setting", main.gameObject);
-		main.settingAlert.SetActive(false);
-		return main;
-	}
-
 	static UpdateTopInfo Top() {
 		UpdateTopInfo top = Stage.Add<UpdateTopInfo>("Top");
 		top.gold = Stage.Add<Text>("gold", top.gameObject).gameObject;
@@ -47,7 +36,7 @@ public class MainTests {
 		Stage.SignIn();
 		PlayerPrefs.SetString(Global.avatar, Server.Address + "/img/avatar1.png");
 		PlayerPrefs.SetString(Global.nickname, "小智");
-		MainScript main = Menu();
+		MainScript main = Stage.MainScene();
 		Stage.Wait(() => main.icon.GetComponent<Image>().sprite != null);
 		Assert.Equal(4, main.icon.GetComponent<Image>().sprite.texture.width);
 		Assert.Equal("小智", Label(main.nameLabel));
@@ -62,7 +51,7 @@ public class MainTests {
 	[Fact]
 	public void J9_WithoutCookieMainClearsPrefsAndGoesToLogin() {
 		PlayerPrefs.SetString(Global.nickname, "小智");
-		Menu();
+		Stage.MainScene();
 		Host.Frame();
 		Assert.Equal("login", Stage.Scene);
 		Assert.False(PlayerPrefs.HasKey(Global.nickname));

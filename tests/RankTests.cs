@@ -36,7 +36,7 @@ public class RankTests {
 		list.inputField = Stage.Add<InputField>("input");
 		list.searchButton = Stage.Add<Button>("search");
 		list.ticketLabel = Stage.Add<Text>("ticket");
-		list.loadNewScene = TeamTests.Loader();
+		list.loadNewScene = Stage.Loader();
 		Loaded();
 		return list;
 	}
@@ -109,8 +109,8 @@ public class RankTests {
 		PlayerPrefs.SetString(Global.fight_enemy_id, "2");
 		PlayerPrefs.SetString(Global.fight_enemy_name, "小霞");
 		PlayerPrefs.SetString(Global.fight_enemy_sort, "1");
-		TeamTests.Lookups();
-		GameObject[] slots = TeamTests.Slots();
+		Stage.Lookups();
+		GameObject[] slots = Stage.Slots();
 		InitalPlayerController player = Stage.Add<InitalPlayerController>("InitalPlayerController");
 		Text power = T(null), team = T(null);
 		player.powerLabel = power.gameObject;
@@ -119,8 +119,8 @@ public class RankTests {
 		player.fightSpriteGrid = slots;
 		player.content = Stage.Obj("content");
 		player.content.tag = "DragGrid";
-		player.item = TeamTests.Card(Stage.Prefab("card"), true);
-		player.loadNewScene = TeamTests.Loader();
+		player.item = Stage.Card(Stage.Prefab("card"), true);
+		player.loadNewScene = Stage.Loader();
 		InitalEnemyController enemy = Stage.Add<InitalEnemyController>("InitalEnemyController");
 		enemy.powerLabel = T(null).gameObject;
 		enemy.enemyTeamLabel = T(null).gameObject;
@@ -141,7 +141,7 @@ public class RankTests {
 		Assert.Equal("战斗力:900 小霞 排名:1", enemy.powerLabel.GetComponent<Text>().text + " " + enemy.nameLabel.text + " " + enemy.sortLabel.text);
 		FightSpriteItemInfo[] cards = player.content.GetComponentsInChildren<FightSpriteItemInfo>();
 		Assert.Equal(new[] { "火焰狐", "水灵龟", "青叶兔", "岩石熊" }, cards.Select(c => c.nameLabel.GetComponent<Text>().text));
-		for (int i = 0; i < 3; i++) TeamTests.Drag(cards[i + 1], 200 * i + 200);
+		for (int i = 0; i < 3; i++) Stage.Drag(cards[i + 1], 200 * i + 200);
 		Assert.Equal("战斗力:870", power.text);
 		Assert.Equal("1. 水灵龟 \n2. 青叶兔 \n3. 岩石熊 \n", team.text);
 		Assert.True(player.startButton.GetComponent<Button>().interactable);
@@ -181,7 +181,7 @@ public class RankTests {
 	/// <summary>The fight log "日志", signed in as the given player.</summary>
 	static PKLogController Log(string phone = "13800000000", string password = "123456") {
 		Stage.SignIn(phone, password);
-		TeamTests.Lookups();
+		Stage.Lookups();
 		PKLogController log = Stage.Add<PKLogController>("日志");
 		log.content = Stage.Obj("content");
 		log.itemHeight = 100;
@@ -238,7 +238,7 @@ public class RankTests {
 		log.Show();
 		Host.Run(1f);
 		Assert.Equal(-28f, log.transform.localPosition.y, 2);
-		GameObject back = TeamTests.Loader();
+		GameObject back = Stage.Loader();
 		Button button = back.AddComponent<Button>();
 		back.AddComponent<PKLogBack>();
 		Host.Frame();

@@ -7,6 +7,7 @@ using System.Collections.Generic;
 using GameServer;
 using UnityEngine;
 using UnityEngine.UI;
+using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -16,6 +17,8 @@ public static class Stage {
 	static Stage() {
 		Server.Start();
 		Environment.SetEnvironmentVariable("AR_SERVER", Server.Address);
+		WWW warmUp = new WWW(Server.Address + "/check-version?local_version=" + Global.version);
+		while (!warmUp.isDone) System.Threading.Thread.Sleep(5);
 	}
 
 	public static GameObject Canvas;
@@ -96,6 +99,73 @@ public static class Stage {
 		login.username = Add<InputField>("username");
 		login.password = Add<InputField>("password");
 		return login;
+	}
+
+	/// <summary>The objects of the main scene that MainScript reads.</summary>
+	public static MainScript MainScene() {
+		MainScript main = Add<MainScript>("Main");
+		main.icon = Add<Image>("icon", main.gameObject).gameObject;
+		main.nameLabel = Add<Text>("name", main.gameObject).gameObject;
+		main.freeButton = new[] { Add<Button>("shop").gameObject, Add<Button>("fight").gameObject };
+		main.freeText = Obj("freeText", main.gameObject);
+		main.freeText.SetActive(false);
+		main.settingAlert = Obj("setting", main.gameObject);
+		main.settingAlert.SetActive(false);
+		return main;
+	}
+
+	/// <summary>"AllSpriteController" and "AllAttrController" with the world's creature names and types.</summary>
+	public static void Lookups() {
+		string[] names = { "火焰狐", "水灵龟", "青叶兔", "雷电鼠", "岩石熊", "疾风鹰", "贝塔1", "贝塔2" }, kinds = { "火", "水", "草", "电", "地", "飞行", "机械", "神圣" };
+		AllSpriteController all = Add<AllSpriteController>("AllSpriteController");
+		all.allIcon = names.Select(n => Sprite(n)).ToArray();
+		all.allSprite = names.Select(n => Sprite(n)).ToArray();
+		AllAttrController attr = Add<AllAttrController>("AllAttrController");
+		attr.allAttr = kinds.Select(n => Sprite(n)).ToArray();
+		attr.allAttributeColor = kinds.Select((k, i) => new Color(i / 8f, 0, 0)).ToArray();
+	}
+
+	/// <summary>The "RootPanel" and the slots DropGrid1..3 at x = 200, 400, 600 with 100-wide 2D colliders.</summary>
+	public static GameObject[] Slots() {
+		Obj("RootPanel").tag = "RootPanel";
+		return new[] { 1, 2, 3 }.Select(i => {
+			GameObject slot = Obj("DropGrid" + i);
+			slot.tag = slot.name;
+			slot.transform.position = new Vector3(i * 200, 0, 0);
+			slot.AddComponent<BoxCollider2D>().size = new Vector2(100, 100);
+			return slot;
+		}).ToArray();
+	}
+
+	/// <summary>A card: DragDrop with icon and large views, and an OurCampItem or a FightSpriteItemInfo.</summary>
+	public static GameObject Card(GameObject card, bool fight) {
+		DragDrop drag = card.AddComponent<DragDrop>();
+		drag.iconView = Add<Image>("icon", card).gameObject;
+		drag.spriteView = Add<Image>("big", card).gameObject;
+		dynamic info = fight ? card.AddComponent<FightSpriteItemInfo>() : (object)card.AddComponent<OurCampItem>();
+		info.nameLabel = Add<Text>("name", card).gameObject;
+		info.levelLabels = new[] { Add<Text>("level", card).gameObject };
+		info.iconViewIcon = drag.iconView;
+		info.spriteViewIcon = drag.spriteView;
+		info.attrIconView = info.attrColorView = new[] { Add<Image>("attr", card), Add<Image>("bg", card) };
+		return card;
+	}
+
+	/// <summary>Presses the card, moves the pointer to x (y 0) and releases it there.</summary>
+	public static void Drag(Component card, float x) {
+		DragDrop drag = card.GetComponent<DragDrop>();
+		drag.OnPointerDown(new PointerEventData());
+		Input.mousePosition = new Vector3(x, 0, 0);
+		drag.OnDrag(new PointerEventData());
+		drag.OnPointerUp(new PointerEventData());
+	}
+
+	/// <summary>A "LoadNewScene" object with its click sound.</summary>
+	public static GameObject Loader() {
+		GameObject load = Obj("LoadNewScene");
+		Audio(load);
+		load.AddComponent<LoadNewScene>();
+		return load;
 	}
 
 	/// <summary>Signs in on the server stand-in as the game does and keeps the session cookie in PlayerPrefs.</summary>

@@ -81,7 +81,7 @@ namespace UnityEngine
             {
                 if (clock.Elapsed.TotalSeconds > timeoutSeconds) return condition();
                 Frame(deltaTime);
-                if (OpenRequests > 0) Thread.Sleep(2);
+                if (OpenRequests > 0) Thread.Sleep(10);
             }
             return true;
         }
