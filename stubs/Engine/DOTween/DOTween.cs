@@ -18,7 +18,7 @@ namespace DG.Tweening
         InBounce, OutBounce, InOutBounce
     }
 
-    public enum RotateMode { Fast, FastBeyond360, WorldAxisAdd, LocalAxisAdd }
+    public enum RotateMode { Fast, FastBeyond360 }
 
     public abstract class Tween
     {
@@ -126,9 +126,6 @@ namespace DG.Tweening
                 if (t.target == target) { t.Restart(); n++; }
             return n;
         }
-
-        // Tweens still running (handy for hosts).
-        public static int TotalPlayingTweens() { return tweens.FindAll(t => !t.dead).Count; }
 
         public static Tweener To(DOGetter<float> getter, DOSetter<float> setter, float endValue, float duration)
         {

@@ -47,11 +47,6 @@ namespace DG.Tweening
             return V3(t, duration, () => t.localScale, v => t.localScale = v, endValue, XYZ);
         }
 
-        public static Tweener DOScale(this Transform t, float endValue, float duration)
-        {
-            return t.DOScale(new Vector3(endValue, endValue, endValue), duration);
-        }
-
         public static Tweener DOScaleY(this Transform t, float endValue, float duration)
         {
             return V3(t, duration, () => t.localScale, v => t.localScale = v, new Vector3(0, endValue, 0), Y);

@@ -6,9 +6,9 @@ using UnityEngine;
 
 namespace cn.sharesdk.unity3d
 {
-    public enum PlatformType { Unknown = 0, SinaWeibo = 1, QZone = 6, WeChat = 22, WeChatMoments = 23, QQ = 24 }
-    public enum ResponseState { Begin = 0, Success = 1, Fail = 2, Cancel = 3 }
-    public enum ContentType { Auto = 0, Text = 1, Image = 2, Webpage = 4, Music = 5, Video = 6, App = 7, File = 8 }
+    public enum PlatformType { Unknown = 0, WeChat = 22, QQ = 24 }
+    public enum ResponseState { Success = 1, Fail = 2, Cancel = 3 }
+    public enum ContentType { Image = 2 }
 
     public class ShareSDK : MonoBehaviour
     {
@@ -90,6 +90,5 @@ namespace cn.sharesdk.unity3d
         public void SetTitle(string title) { fields["title"] = title; }
         public void SetShareType(int type) { fields["type"] = type; }
         public Hashtable GetParams() { return fields; }
-        public string GetShareParamsStr() { return MiniJSON.jsonEncode(fields); }
     }
 }

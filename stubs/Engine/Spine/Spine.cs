@@ -8,8 +8,8 @@ namespace Spine
     // Named by src/Spine's interfaces only.
     public class ExposedList<T> : List<T> { }
     public class Event { }
-    public class AtlasPage { public string name; }
-    public class Skin { public string name; }
+    public class AtlasPage { }
+    public class Skin { }
     public class RegionAttachment { }
     public class MeshAttachment { }
     public class BoundingBoxAttachment { }
@@ -19,7 +19,6 @@ namespace Spine
     public class Skeleton
     {
         public bool FlipX { get; set; }
-        public bool FlipY { get; set; }
     }
 
     public class Animation
@@ -55,7 +54,6 @@ namespace Spine
         Entry cur;
 
         public Animation Current { get { return cur == null ? null : cur.anim; } }
-        public float Time { get { return cur == null ? 0 : (float)cur.time; } }
 
         internal void Play(Animation anim, bool loop)
         {

@@ -20,7 +20,7 @@ namespace Umeng
 
     public class GA : Analytics
     {
-        public enum BonusSource { Source1 = 1, Source2, Source3, Source4, Source5, Source6, Source7, Source8, Source9, Source10 }
+        public enum BonusSource { Source2 = 2, Source3, Source4 }
 
         public static void Buy(string item, int amount, double price) { Send("Buy", item, amount, price); }
         public static void Use(string item, int amount, double price) { Send("Use", item, amount, price); }

@@ -14,8 +14,6 @@ namespace UnityEngine
     public struct AnimatorStateInfo
     {
         internal string name;
-        public float length { get; internal set; }
-        public float normalizedTime { get; internal set; }
         public bool IsName(string n) { return name != null && (n == name || n == "Base Layer." + name); }
     }
 
@@ -56,14 +54,13 @@ namespace UnityEngine
         {
             if (m_Controller != null && m_Controller.triggers.ContainsKey(name) && !pending.Contains(name)) pending.Add(name);
         }
-        public void ResetTrigger(string name) { pending.Remove(name); }
         void OnDisable() { current = null; pending.Clear(); } // as in Unity 5: re-enabled, it starts over in the default state
 
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex)
         {
             var s = current ?? m_Controller?.Find(m_Controller.defaultState);
             if (s == null) return new AnimatorStateInfo();
-            return new AnimatorStateInfo { name = s.name, length = s.length, normalizedTime = s.length > 0 ? time / s.length : 0 };
+            return new AnimatorStateInfo { name = s.name };
         }
 
         void Step()

@@ -11,7 +11,6 @@ namespace UnityEngine
         internal bool m_Active = true, m_Prefab;
         internal string m_Tag = "Untagged";
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, true) { }
         internal GameObject(string name, bool active)
         {
@@ -46,8 +45,7 @@ namespace UnityEngine
         public Component AddComponent(Type type)
         {
             foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-                foreach (var need in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
-                    if (need != null && GetComponent(need) == null) AddComponent(need);
+                if (r.m_Type0 != null && GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
             var c = AddRaw(type);
             if (c is Behaviour b) Host.Refresh(b);
             return c;
@@ -73,12 +71,6 @@ namespace UnityEngine
         {
             foreach (var c in m_Components) if (type.IsInstanceOfType(c)) return c;
             return null;
-        }
-        public T[] GetComponents<T>()
-        {
-            var list = new List<T>();
-            foreach (var c in m_Components) if (c is T t) list.Add(t);
-            return list.ToArray();
         }
         public T GetComponentInChildren<T>(bool includeInactive = false)
         {
@@ -140,7 +132,6 @@ namespace UnityEngine
         public bool CompareTag(string tag) { return m_GameObject.CompareTag(tag); }
         public T GetComponent<T>() { return m_GameObject.GetComponent<T>(); }
         public Component GetComponent(Type type) { return m_GameObject.GetComponent(type); }
-        public T[] GetComponents<T>() { return m_GameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentInChildren<T>(includeInactive); }
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) { return m_GameObject.GetComponentsInChildren<T>(includeInactive); }
     }
@@ -175,13 +166,11 @@ namespace UnityEngine
             Host.Step(c);
             return c;
         }
-        public void StopCoroutine(Coroutine routine) { if (routine != null) routine.done = true; }
         public void StopAllCoroutines()
         {
             foreach (var c in Host.coroutines) if (c.m_Owner == (object)this) c.done = true;
         }
         public void Invoke(string methodName, float time) { Host.AddInvoke(this, methodName, time); }
-        public void CancelInvoke() { Host.CancelInvokes(this); }
         public static void print(object message) { Debug.Log(message); }
     }
 }

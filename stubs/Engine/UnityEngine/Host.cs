@@ -236,7 +236,6 @@ namespace UnityEngine
         }
 
         internal static void AddInvoke(MonoBehaviour mb, string method, float delay) { invokes.Add((mb, method, time + delay)); }
-        internal static void CancelInvokes(MonoBehaviour mb) { invokes.RemoveAll(i => i.mb == (object)mb); }
 
         // ---- scenes ----
         internal static void RequestScene(string name, AsyncOperation op)
@@ -255,7 +254,7 @@ namespace UnityEngine
             loadOps.Clear();
             activeScene = name;
             if (scenes.TryGetValue(name, out var build)) Guard(build);
-            foreach (var op in ops) { op.progress = 1f; op.isDone = true; }
+            foreach (var op in ops) op.isDone = true;
         }
     }
 }

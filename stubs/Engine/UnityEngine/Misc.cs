@@ -28,23 +28,19 @@ namespace UnityEngine
         internal static readonly Dictionary<string, object> data = new Dictionary<string, object>();
         public static string GetString(string key, string defaultValue = "") { return data.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
         public static int GetInt(string key, int defaultValue = 0) { return data.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-        public static float GetFloat(string key, float defaultValue = 0f) { return data.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
         public static void SetString(string key, string value) { data[key] = value; }
         public static void SetInt(string key, int value) { data[key] = value; }
-        public static void SetFloat(string key, float value) { data[key] = value; }
         public static bool HasKey(string key) { return data.ContainsKey(key); }
         public static void DeleteKey(string key) { data.Remove(key); }
         public static void DeleteAll() { data.Clear(); }
-        public static void Save() { }
     }
 
-    public enum LogType { Error, Assert, Warning, Log, Exception }
+    public enum LogType { Error = 0, Log = 3, Exception = 4 }
 
     // Prints to the console, appends to Host.Logs and raises Application.logMessageReceived.
     public static class Debug
     {
         public static void Log(object message) { Write(LogType.Log, message, ""); }
-        public static void LogWarning(object message) { Write(LogType.Warning, message, ""); }
         public static void LogError(object message) { Write(LogType.Error, message, ""); }
         public static void LogException(Exception exception) { Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? ""); }
 
@@ -57,7 +53,7 @@ namespace UnityEngine
         }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { IPhonePlayer = 8, Android = 11, LinuxPlayer = 13 }
 
     public static class Application
     {
@@ -78,7 +74,6 @@ namespace UnityEngine
     public static class Resources
     {
         public static Object Load(string path) { return Host.resources.TryGetValue(path, out var o) ? o : null; }
-        public static T Load<T>(string path) where T : Object { return Load(path) as T; }
     }
 
     public static class Input
@@ -98,8 +93,8 @@ namespace UnityEngine
         public static bool supportsGyroscope { get; set; }              // false unless the host sets it
     }
 
-    public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
-    public enum FullScreenMovieScalingMode { None, AspectFit, AspectFill, Fill }
+    public enum FullScreenMovieControlMode { Hidden = 3 }
+    public enum FullScreenMovieScalingMode { AspectFill = 2 }
 
     public static class Handheld
     {
@@ -111,26 +106,23 @@ namespace UnityEngine
         }
     }
 
-    public sealed class GUILayoutOption { internal float value; }
+    public sealed class GUILayoutOption { }
 
     // Nothing is drawn; buttons are never pressed.
     public static class GUILayout
     {
         public static void Label(string text, params GUILayoutOption[] options) { }
         public static bool Button(string text, params GUILayoutOption[] options) { return false; }
-        public static GUILayoutOption Height(float height) { return new GUILayoutOption { value = height }; }
+        public static GUILayoutOption Height(float height) { return new GUILayoutOption(); }
     }
 
     // ---- attributes ----
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     public abstract class PropertyAttribute : Attribute { }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+    public class HeaderAttribute : PropertyAttribute { public HeaderAttribute(string header) { } }
     [AttributeUsage(AttributeTargets.Field, AllowMultiple = true)]
-    public class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute() : this(8) { } public SpaceAttribute(float height) { this.height = height; } }
-    [AttributeUsage(AttributeTargets.Field)]
-    public class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+    public class SpaceAttribute : PropertyAttribute { public SpaceAttribute(float height) { } }
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
 
@@ -138,9 +130,7 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true, Inherited = true)]
     public sealed class RequireComponent : Attribute
     {
-        public Type m_Type0, m_Type1, m_Type2;
+        public Type m_Type0;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 }

@@ -86,10 +86,8 @@ namespace UnityEngine
         Texture2D tex;
 
         public WWW(string url) : this(url, null, null) { }
-        public WWW(string url, byte[] postData) : this(url, postData, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
         {
-            this.url = url;
             Http.Start(() =>
             {
                 var req = Http.Request(postData == null ? HttpMethod.Get : HttpMethod.Post, url, postData);
@@ -98,7 +96,6 @@ namespace UnityEngine
             }, r => reply = r);
         }
 
-        public string url { get; private set; }
         public override bool keepWaiting { get { return reply == null; } }
         public bool isDone { get { return reply != null; } }
         public float progress { get { return reply != null ? 1f : 0f; } }
@@ -187,7 +184,6 @@ namespace UnityEngine.Networking
     public class DownloadHandler
     {
         internal volatile byte[] bytes = new byte[0];
-        public byte[] data { get { return bytes; } }
         public string text { get { return Encoding.UTF8.GetString(bytes); } }
     }
 
@@ -197,7 +193,6 @@ namespace UnityEngine.Networking
         readonly Dictionary<string, string> headers = new Dictionary<string, string>();
         byte[] body;
         string failure;
-        long code;
         AsyncOperation op;
 
         public string url { get; set; }
@@ -226,19 +221,15 @@ namespace UnityEngine.Networking
                 lock (gate)
                 {
                     failure = r.Failure;
-                    code = r.Failure == null ? r.Code : 0;
                     if (downloadHandler != null) downloadHandler.bytes = r.Body;
                 }
-                op.progress = 1f;
                 op.isDone = true;
             });
             return op;
         }
 
-        public bool isDone { get { return op != null && op.isDone; } }
-        // Like 5.6: only a transport failure is an error; an HTTP 4xx/5xx is a reply (see responseCode).
+        // Like 5.6: only a transport failure is an error; an HTTP 4xx/5xx is a reply.
         public bool isError { get { lock (gate) return failure != null; } }
         public string error { get { lock (gate) return failure; } }
-        public long responseCode { get { lock (gate) return code; } }
     }
 }

@@ -20,8 +20,6 @@ namespace UnityEngine
         public override string ToString() { return m_Destroyed ? "null" : name + " (" + GetType().FullName + ")"; }
 
         static bool Dead(Object o) { return ReferenceEquals(o, null) || o.m_Destroyed; }
-        internal static bool IsDestroyed(Object o) { return Dead(o); }                 // for the other stand-ins
-        internal static bool InScene(GameObject go) { return !Dead(go) && go.InScene; } // not a prefab, not destroyed
         public static bool operator ==(Object a, Object b)
         {
             bool x = Dead(a), y = Dead(b);
@@ -38,7 +36,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, null); }
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Clone(original, position, rotation); }
-        public static Object Instantiate(Object original) { return Clone(original, null, null); }
         public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Clone(original, position, rotation); }
 
         public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get { return m_Enabled; } set { m_Enabled = value; } }
-        public bool isTrigger;
         internal readonly int id = ++Triggers.ids;
         internal virtual bool Box(out Vector3 min, out Vector3 max) { min = max = Vector3.zero; return false; }
     }
@@ -25,7 +24,6 @@ namespace UnityEngine
 
     public class Collider2D : Behaviour
     {
-        public bool isTrigger;
         internal readonly int id = ++Triggers.ids;
         internal virtual bool Box(out Vector3 min, out Vector3 max) { min = max = Vector3.zero; return false; }
     }
@@ -43,10 +41,6 @@ namespace UnityEngine
     public struct RaycastHit2D
     {
         public Collider2D collider;
-        public Vector2 point;
-        public float distance;
-        public Transform transform { get { return collider != null ? collider.transform : null; } }
-        public static implicit operator bool(RaycastHit2D hit) { return hit.collider != null; }
     }
 
     public static class Physics2D
@@ -64,7 +58,7 @@ namespace UnityEngine
                 if (!c.enabled || !c.Box(out var min, out var max)) continue;
                 float t0 = 0, t1 = distance;
                 if (!Slab(origin.x, d.x, min.x, max.x, ref t0, ref t1) || !Slab(origin.y, d.y, min.y, max.y, ref t0, ref t1)) continue;
-                if (t0 < best) { best = t0; hit = new RaycastHit2D { collider = c, point = origin + d * t0, distance = t0 }; }
+                if (t0 < best) { best = t0; hit = new RaycastHit2D { collider = c }; }
             }
             return hit;
         }

@@ -17,30 +17,20 @@ namespace UnityEngine
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, pivot = pivot, m_Name = texture == null ? "" : texture.name };
+            return new Sprite { texture = texture, m_Name = texture == null ? "" : texture.name };
         }
     }
 
     public class Material : Object
     {
         public Texture mainTexture;
-        public Color color = Color.white;
-        public Material() { }
-        public Material(Material source) { m_Name = source.m_Name; mainTexture = source.mainTexture; color = source.color; }
     }
 
     public sealed class Mesh : Object { }
 
-    public class MeshFilter : Component
-    {
-        [SerializeField] Mesh m_Mesh;
-        public Mesh mesh { get { return m_Mesh; } set { m_Mesh = value; } }
-        public Mesh sharedMesh { get { return m_Mesh; } set { m_Mesh = value; } }
-    }
+    public class MeshFilter : Component { }
 
     // No per-renderer material instances: material and sharedMaterial are both the first slot.
     public class Renderer : Component

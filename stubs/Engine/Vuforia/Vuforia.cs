@@ -13,7 +13,7 @@ namespace Vuforia
     // A marker the camera may see. No camera here: the host calls SetStatus.
     public class TrackableBehaviour : MonoBehaviour
     {
-        public enum Status { NOT_FOUND = -1, UNKNOWN = 0, UNDEFINED = 1, DETECTED = 2, TRACKED = 3, EXTENDED_TRACKED = 4 }
+        public enum Status { NOT_FOUND = -1, UNKNOWN = 0, DETECTED = 2, TRACKED = 3, EXTENDED_TRACKED = 4 }
 
         [SerializeField] string mTrackableName = "";
         readonly List<ITrackableEventHandler> handlers = new List<ITrackableEventHandler>();
@@ -25,8 +25,6 @@ namespace Vuforia
         {
             if (handler != null && !handlers.Contains(handler)) handlers.Add(handler);
         }
-
-        public bool UnregisterTrackableEventHandler(ITrackableEventHandler handler) { return handlers.Remove(handler); }
 
         // Host call: the camera now sees the marker with this status; every registered handler
         // hears (previous, new), each through Host.Guard.
@@ -56,9 +54,8 @@ namespace Vuforia
     public class VuforiaAbstractBehaviour : MonoBehaviour
     {
         public IUnityPlayer UnityPlayer { get; private set; }
-        public bool Started { get; private set; }        // set by the base Awake
         public void SetUnityPlayerImplementation(IUnityPlayer player) { UnityPlayer = player; }
-        protected virtual void Awake() { Started = true; }
+        protected virtual void Awake() { }
     }
 
     public class MaskOutAbstractBehaviour : MonoBehaviour { public Material maskMaterial; }

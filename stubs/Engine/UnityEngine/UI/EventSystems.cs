@@ -7,19 +7,11 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() { return isActiveAndEnabled; }
     }
 
-    // No input module: the host calls these handlers itself with a PointerEventData it fills.
-    public class EventSystem : UIBehaviour { }
-
+    // No input module: the host calls these handlers itself with a PointerEventData.
     public interface IEventSystemHandler { }
     public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
     public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
-    public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
     public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 
-    public class PointerEventData
-    {
-        public Vector2 position, pressPosition, delta;
-        public PointerEventData() { }
-        public PointerEventData(EventSystem eventSystem) { }
-    }
+    public class PointerEventData { }
 }

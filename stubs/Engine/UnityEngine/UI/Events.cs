@@ -5,14 +5,12 @@ using System.Collections.Generic;
 namespace UnityEngine.Events
 {
     public delegate void UnityAction();
-    public delegate void UnityAction<T0>(T0 arg0);
 
     public abstract class UnityEventBase
     {
         // Not serialized: Instantiate leaves a copy with its own (empty) listener list.
         readonly List<Delegate> m_Calls = new List<Delegate>();
         internal void Add(Delegate call) { if (call != null) m_Calls.Add(call); }
-        internal void Remove(Delegate call) { m_Calls.Remove(call); }
         internal Delegate[] Calls() { return m_Calls.ToArray(); } // a snapshot: listeners may change the list
         public void RemoveAllListeners() { m_Calls.Clear(); }
     }
@@ -21,20 +19,9 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { Add(call); }
-        public void RemoveListener(UnityAction call) { Remove(call); }
         public void Invoke()
         {
             foreach (UnityAction call in Calls()) Host.Guard(() => call());
-        }
-    }
-
-    public class UnityEvent<T0> : UnityEventBase
-    {
-        public void AddListener(UnityAction<T0> call) { Add(call); }
-        public void RemoveListener(UnityAction<T0> call) { Remove(call); }
-        public void Invoke(T0 arg0)
-        {
-            foreach (UnityAction<T0> call in Calls()) Host.Guard(() => call(arg0));
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Unity's UI graphics (UnityEngine.UI): Graphic (color, CrossFadeAlpha), MaskableGraphic, Image, RawImage, Text.
+// Stand-in for Unity's UI graphics (UnityEngine.UI): Graphic (color, CrossFadeAlpha), MaskableGraphic, Image, Text.
 using System.Collections.Generic;
 using UnityEngine.EventSystems;
 
@@ -33,21 +33,6 @@ namespace UnityEngine.UI
                 if (k >= 1f) s_Fades.Remove(f);
             }
         }
-
-        // Host helper (not Unity's): the quad the engine would draw for this graphic (its rect, corners bottom-left,
-        // top-left, top-right, bottom-right, in its color), after every mesh effect on its object modified it.
-        public VertexHelper BuildMesh()
-        {
-            RectTransform rt = transform as RectTransform;
-            Rect r = rt != null ? rt.rect : new Rect(0, 0, 0, 0);
-            VertexHelper vh = new VertexHelper();
-            vh.AddVert(new Vector3(r.xMin, r.yMin), color, new Vector2(0, 0));
-            vh.AddVert(new Vector3(r.xMin, r.yMax), color, new Vector2(0, 1));
-            vh.AddVert(new Vector3(r.xMax, r.yMax), color, new Vector2(1, 1));
-            vh.AddVert(new Vector3(r.xMax, r.yMin), color, new Vector2(1, 0));
-            foreach (BaseMeshEffect e in GetComponents<BaseMeshEffect>()) Host.Guard(() => e.ModifyMesh(vh));
-            return vh;
-        }
     }
 
     public abstract class MaskableGraphic : Graphic { }
@@ -55,22 +40,12 @@ namespace UnityEngine.UI
     public class Image : MaskableGraphic
     {
         [SerializeField] Sprite m_Sprite;
-        [SerializeField] float m_FillAmount = 1f;
         public Sprite sprite { get { return m_Sprite; } set { m_Sprite = value; } }
-        public float fillAmount { get { return m_FillAmount; } set { m_FillAmount = Mathf.Clamp01(value); } }
-    }
-
-    public class RawImage : MaskableGraphic
-    {
-        [SerializeField] Texture m_Texture;
-        public Texture texture { get { return m_Texture; } set { m_Texture = value; } }
     }
 
     public class Text : MaskableGraphic
     {
         [SerializeField] protected string m_Text = "";
-        [SerializeField] int m_FontSize = 14;
         public virtual string text { get { return m_Text; } set { m_Text = value ?? ""; } }
-        public int fontSize { get { return m_FontSize; } set { m_FontSize = value; } }
     }
 }

@@ -9,23 +9,17 @@ namespace UnityEngine.UI
     {
         public Vector3 position;
         public Color32 color;
-        public Vector2 uv0;
-        public static UIVertex simpleVert = new UIVertex { color = new Color32(255, 255, 255, 255) };
     }
 
-    // A plain list of vertices (no triangles). The host fills it with the constructor or AddVert, runs
-    // effects on it (or uses Graphic.BuildMesh) and reads it back with PopulateUIVertex or GetVertices.
+    // A plain list of vertices (no triangles). The host fills it with AddVert, runs effects on it and reads it back
+    // with PopulateUIVertex or GetVertices.
     public class VertexHelper : IDisposable
     {
         internal readonly List<UIVertex> verts = new List<UIVertex>();
-        public VertexHelper() { }
-        public VertexHelper(IEnumerable<UIVertex> vertices) { verts.AddRange(vertices); }
         public int currentVertCount { get { return verts.Count; } }
         public void PopulateUIVertex(ref UIVertex vertex, int i) { vertex = verts[i]; }
         public void SetUIVertex(UIVertex vertex, int i) { verts[i] = vertex; }
-        public void AddVert(UIVertex v) { verts.Add(v); }
-        public void AddVert(Vector3 position, Color32 color, Vector2 uv0) { verts.Add(new UIVertex { position = position, color = color, uv0 = uv0 }); }
-        public void Clear() { verts.Clear(); }
+        public void AddVert(Vector3 position, Color32 color, Vector2 uv0) { verts.Add(new UIVertex { position = position, color = color }); }
         public List<UIVertex> GetVertices() { return new List<UIVertex>(verts); } // host helper (not Unity's)
         public void Dispose() { }
     }
@@ -43,7 +37,6 @@ namespace UnityEngine.UI
         [SerializeField] bool m_UseGraphicAlpha = true;
         public Color effectColor { get { return m_EffectColor; } set { m_EffectColor = value; } }
         public Vector2 effectDistance { get { return m_EffectDistance; } set { m_EffectDistance = value; } }
-        public bool useGraphicAlpha { get { return m_UseGraphicAlpha; } set { m_UseGraphicAlpha = value; } }
 
         public override void ModifyMesh(VertexHelper vh)
         {
