@@ -76,7 +76,7 @@ public class QTEController : MonoBehaviour {
             buttonsObj.transform.localScale = Vector3.one;
             buttonsObj.GetComponent<RectTransform> ().offsetMax = new Vector2 (0, 0);
             buttonsObj.GetComponent<RectTransform> ().offsetMin = new Vector2 (0, 0);
-            var buttonsController = buttonsObj.GetComponentInChildren< QTE_ButtonsController > ();
+            var buttonsController = buttonsObj.GetComponentInChildren< QTE_ButtonsController > (true);
             buttonsController.complete += QTE_ButtonsComplete;
         } else {
             GameObject alert = Instantiate (alertView, transform.position, Quaternion.identity) as GameObject;

@@ -260,7 +260,7 @@ public class FightTests {
 	}
 
 	[Fact]
-	public void J38_OnceExplainedTheTimeRunsOutWithTheMultiplierSoFar() {
+	public void J38_OnceExplainedTimeRunsOutAndTheNextSpecialAttackWorksToo() {
 		Ready();
 		PlayerPrefs.SetInt("FirstStartQTEButtons", 1);
 		g.PlayerSpecialQTE();
@@ -274,6 +274,14 @@ public class FightTests {
 		int roll = Roll(g.playerScript.specialAttack);
 		Stage.Wait(() => g.enemyScript.HP < hp);
 		Assert.Equal(hp - (int)((int)(roll * 0.9f) * 0.5f), g.enemyScript.HP);
+		// A second special attack in the same fight: the QTE object is inactive when its buttons are made.
+		Stage.Wait(() => g.isReady && !qc.QTE.activeSelf);
+		Host.Run(3f);
+		g.playerScript.energy = 5;
+		hp = g.enemyScript.HP;
+		g.PlayerSpecialQTE();
+		Stage.Wait(() => Taps().Length == 4);
+		Stage.Wait(() => g.enemyScript.HP < hp, 20);
 	}
 
 	[Fact]
