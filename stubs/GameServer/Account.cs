@@ -47,23 +47,17 @@ namespace GameServer
                 return Reply.Ok(new { userInfo = new { account = p.Username, telephone = p.Telephone, email = p.Email } });
             });
 
-            Api.Map(app, "GET", "/api/user/find/password/phone/code/{account}", false, c =>
-            {
-                var p = World.FindAccount(c.Route("account"));
-                if (p == null) return Reply.Fail(404, "账号不存在");
-                if (string.IsNullOrEmpty(p.Telephone)) return Reply.Fail(400, "该账号没有绑定手机号");
-                World.SendCode("reset:" + p.Id, "SMS to " + p.Telephone);
-                return Reply.Ok(null, "验证码已发送到您的手机");
-            });
-
-            Api.Map(app, "GET", "/api/user/find/password/email/code/{account}", false, c =>
-            {
-                var p = World.FindAccount(c.Route("account"));
-                if (p == null) return Reply.Fail(404, "账号不存在");
-                if (string.IsNullOrEmpty(p.Email)) return Reply.Fail(400, "该账号没有绑定邮箱");
-                World.SendCode("reset:" + p.Id, "E-mail to " + p.Email);
-                return Reply.Ok(null, "验证码已发送到您的邮箱");
-            });
+            // A reset code sent to the account's phone or e-mail.
+            foreach (var (kind, via, medium, bound) in new[] { ("phone", "SMS to ", "手机", "手机号"), ("email", "E-mail to ", "邮箱", "邮箱") })
+                Api.Map(app, "GET", "/api/user/find/password/" + kind + "/code/{account}", false, c =>
+                {
+                    var p = World.FindAccount(c.Route("account"));
+                    if (p == null) return Reply.Fail(404, "账号不存在");
+                    string contact = kind == "phone" ? p.Telephone : p.Email;
+                    if (string.IsNullOrEmpty(contact)) return Reply.Fail(400, "该账号没有绑定" + bound);
+                    World.SendCode("reset:" + p.Id, via + contact);
+                    return Reply.Ok(null, "验证码已发送到您的" + medium);
+                });
 
             Api.Map(app, "GET", "/api/user/find/password/check/code", false, c =>
             {
