@@ -247,8 +247,11 @@ public class RankTests {
 		Assert.False(log.isOpen);
 		Assert.Equal(-1800f, log.transform.localPosition.y, 2);
 		Assert.Equal(1.5f, log.transform.localScale.x, 2);
-		button.onClick.Invoke();
-		Stage.Wait(() => Stage.Scene == "Main");
+		bool built = false;
+		Host.RegisterScene("main", () => built = true);
+		button.onClick.Invoke(); // it loads "Main": the name ignores case
+		Stage.Wait(() => built);
+		Assert.Equal("main", Stage.Scene);
 	}
 
 	[Fact]

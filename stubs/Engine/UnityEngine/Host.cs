@@ -19,7 +19,8 @@ namespace UnityEngine
         internal static readonly List<Behaviour> behaviours = new List<Behaviour>();  // in creation order
         internal static readonly List<Coroutine> coroutines = new List<Coroutine>();
         internal static readonly Dictionary<string, Object> resources = new Dictionary<string, Object>();
-        static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
+        static readonly Dictionary<string, (string name, Action build)> scenes = // names ignore case, as in Unity
+            new Dictionary<string, (string, Action)>(StringComparer.OrdinalIgnoreCase);
         static readonly List<(MonoBehaviour mb, string method, double at)> invokes = new List<(MonoBehaviour, string, double)>();
         static readonly List<(Object obj, double at)> doomed = new List<(Object, double)>();
         static readonly List<AsyncOperation> loadOps = new List<AsyncOperation>();
@@ -95,7 +96,7 @@ namespace UnityEngine
             return go;
         }
 
-        public static void RegisterScene(string name, Action build) { scenes[name] = build; }
+        public static void RegisterScene(string name, Action build) { scenes[name] = (name, build); }
 
         public static void Report(Exception e)
         {
@@ -253,7 +254,7 @@ namespace UnityEngine
             var ops = loadOps.ToArray();
             loadOps.Clear();
             activeScene = name;
-            if (scenes.TryGetValue(name, out var build)) Guard(build);
+            if (scenes.TryGetValue(name, out var scene)) { activeScene = scene.name; Guard(scene.build); }
             foreach (var op in ops) op.isDone = true;
         }
     }
