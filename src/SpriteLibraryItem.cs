@@ -55,7 +55,7 @@ public class SpriteLibraryItem : MonoBehaviour {
 			// Only owned items parse level here, because unowned items have an empty level string.
 			if (int.Parse(model.level) >= model.maxLevel) {
 				updateButton.GetComponent<Button> ().interactable = false;
-				updateButton.GetComponentInChildren<Text> ().text = "最高等级";
+				updateButton.GetComponentInChildren<Text> (true).text = "最高等级";
 			}
 		} else {
 			titleLabel.text = model.namename;

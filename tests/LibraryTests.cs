@@ -36,7 +36,7 @@ public class LibraryTests {
 		lib.detailController.detailPrefab = Detail();
 	}
 
-	// The update button starts active: InitWithModel reads its label for a creature at the top level.
+	// The update button starts inactive, as the item leaves it at rest.
 	static GameObject Item() {
 		SpriteLibraryItem it = Stage.Prefab("item").AddComponent<SpriteLibraryItem>();
 		GameObject go = it.gameObject;
@@ -53,6 +53,7 @@ public class LibraryTests {
 		Stage.Add<Text>("label", it.updateButton);
 		it.selectedBg.SetActive(false);
 		it.infoButton.SetActive(false);
+		it.updateButton.SetActive(false);
 		return go;
 	}
 
@@ -111,10 +112,11 @@ public class LibraryTests {
 		Assert.Equal(new[] { "疾风鹰", "贝塔1", "贝塔2" }, others.Select(i => i.titleLabel.text));
 		Assert.Equal(Color.white, mine[0].icon.color);
 		Assert.Equal(new Color(.5f, .5f, .5f), others[0].icon.color);
-		Assert.Equal("最高等级", mine[2].updateButton.GetComponentInChildren<Text>().text);
-		Assert.False(mine[2].updateButton.GetComponent<Button>().interactable);
 		Assert.True(mine[0].updateButton.GetComponent<Button>().interactable);
 
+		mine[2].itemDidClick(); // the top level
+		Assert.Equal("最高等级", mine[2].updateButton.GetComponentInChildren<Text>(true).text);
+		Assert.False(mine[2].updateButton.GetComponent<Button>().interactable);
 		mine[1].itemDidClick(); // 3 of 10 cards: no upgrade
 		Assert.True(Active(mine[1]) && mine[1].infoButton.activeSelf && !mine[1].slider.activeSelf);
 		Assert.False(mine[1].updateButton.activeSelf);
