@@ -198,6 +198,8 @@ public class OurCampController : MonoBehaviour
 
             item.GetComponent<DragDrop>().InDrop();
         }
+
+        UpdateGame();
     }
 
     //战斗力的统计

@@ -37,6 +37,8 @@ public class TeamTests {
 		OurCampItem[] pool = GameObject.FindGameObjectsWithTag("DragGrid").SelectMany(g => g.GetComponentsInChildren<OurCampItem>()).ToArray();
 		Assert.Equal(new[] { "火焰狐", "水灵龟", "青叶兔" }, slots.Select(s => s.GetComponentInChildren<OurCampItem>().spriteName));
 		Assert.Equal("岩石熊", pool.Single().spriteName);
+		Assert.Equal("战斗力:840", power.text); // the saved team counts before any drag
+		Assert.True(start.interactable);
 
 		OurCampItem fox = slots[0].GetComponentInChildren<OurCampItem>(), bear = pool[0];
 		Stage.Drag(fox, 1000);
