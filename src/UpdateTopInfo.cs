@@ -25,9 +25,8 @@ public class UpdateTopInfo : MonoBehaviour {
         if (www.error != null)
         {
             Debug.Log(www.error);
-            // This yield does not end the coroutine, so after a network error the response text is
-            // still parsed below.
-            yield return null;
+            // A network error ends the coroutine; the bar keeps its last saved values.
+            yield break;
         }
         else {
             Debug.Log("-1-----" + www.text);

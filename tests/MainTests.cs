@@ -89,6 +89,9 @@ public class MainTests {
 		Top();
 		Stage.Wait(() => Stage.Scene == "login");
 		Assert.Equal("", PlayerPrefs.GetString(Global.cookie));
+		PlayerPrefs.SetString(Global.gold, "7");
+		Stage.Offline(() => Top(), nameof(Global.update_info));
+		Assert.Equal("7", PlayerPrefs.GetString(Global.gold));
 	}
 
 	[Fact]

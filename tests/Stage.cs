@@ -71,6 +71,20 @@ public static class Stage {
 		return audio;
 	}
 
+	/// <summary>Runs body with the named Global addresses on a closed loopback port (a network error), then the frames
+	/// until its requests have failed; fails the test if a script threw.</summary>
+	public static void Offline(Action body, params string[] urls) {
+		System.Net.Sockets.TcpListener free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+		free.Start();
+		string down = "http://127.0.0.1:" + ((System.Net.IPEndPoint)free.LocalEndpoint).Port + "/";
+		free.Stop();
+		System.Reflection.FieldInfo[] fields = urls.Select(u => typeof(Global).GetField(u)).ToArray();
+		object[] kept = fields.Select(f => f.GetValue(null)).ToArray();
+		foreach (System.Reflection.FieldInfo f in fields) f.SetValue(null, down + f.Name);
+		try { body(); Host.Run(0.1f); Wait(() => Host.OpenRequests == 0); Host.Run(0.1f); } finally { for (int i = 0; i < fields.Length; i++) fields[i].SetValue(null, kept[i]); }
+		Assert.DoesNotContain(Host.Logs, l => l.Contains("Exception: "));
+	}
+
 	/// <summary>Runs frames until the condition holds; fails the test after the timeout.</summary>
 	public static void Wait(Func<bool> condition, float timeoutSeconds = 10f) {
 		Assert.True(Host.RunUntil(condition, timeoutSeconds), "timed out; log:\n" + string.Join("\n", Host.Logs));
