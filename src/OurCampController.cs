@@ -71,7 +71,9 @@ public class OurCampController : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log("error: " + www.error);
-            yield return null;
+            Destroy(loadingView);
+            Global.ShowAlertView("提示信息", "网络出现异常");
+            yield break;
         }
         Destroy(loadingView);
         Debug.Log("text=" + www.text);
@@ -113,7 +115,9 @@ public class OurCampController : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log("error: " + www.error);
-            yield return null;
+            Destroy(loadingView);
+            Global.ShowAlertView("提示信息", "网络出现异常");
+            yield break;
         }
         Destroy(loadingView);
         Debug.Log("text=" + www.text);
@@ -161,8 +165,8 @@ public class OurCampController : MonoBehaviour
 
     private void SetupMySprite()
     {
-        // Page count comes from count and x, not from the data: ceil(20 / 8) = 3 pages.
-        int pagecount = Mathf.CeilToInt((float)count / (float)x);
+        // At least ceil(20 / 8) = 3 pages, and as many more as the creatures fill.
+        int pagecount = Mathf.CeilToInt((float)Mathf.Max(count, itemDatas.Count) / (float)x);
         Debug.Log("pagecount = " + pagecount);
 
         for (int i = 0; i < pagecount; i++)
@@ -175,7 +179,7 @@ public class OurCampController : MonoBehaviour
             List<MySpriteInfo> listItemData = new List<MySpriteInfo>();
 
             // Page i takes items i*x to i*x+x-1, cut at the list end. With 10 items, page 0 gets
-            // 0–7, page 1 gets 8–9 and page 2 is empty. At most 24 items are placed.
+            // 0–7, page 1 gets 8–9 and page 2 is empty.
             for (int n = i * x; n < i * x + x && n < itemDatas.Count; n++)
             {
                 listItemData.Add(itemDatas[n]);
@@ -288,7 +292,9 @@ public class OurCampController : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log("error: " + www.error);
-            yield return null;
+            Destroy(loadingView);
+            Global.ShowAlertView("提示信息", "提交阵营失败");
+            yield break;
         }
 
         Destroy(loadingView);

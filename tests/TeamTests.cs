@@ -7,8 +7,8 @@ using Xunit;
 public class TeamTests {
 	public TeamTests() { Stage.Reset(); }
 
-	/// <summary>The team screen for the signed-in demo player, loaded, its cards started.</summary>
-	static OurCampController Camp() {
+	/// <summary>The team screen for the signed-in demo player, loaded (unless not to wait), its cards started.</summary>
+	static OurCampController Camp(bool wait = true) {
 		Stage.SignIn();
 		Stage.Lookups();
 		GameObject[] slots = Stage.Slots();
@@ -23,6 +23,7 @@ public class TeamTests {
 		camp.startButton = Stage.Add<Button>("start").gameObject;
 		camp.fightSpriteGrid = slots;
 		camp.loadNewScene = Stage.Loader();
+		if (!wait) return camp;
 		Stage.Wait(() => slots[2].transform.childCount == 1);
 		Host.Frame();
 		return camp;
@@ -73,5 +74,25 @@ public class TeamTests {
 		Stage.Drag(camp.fightSpriteGrid[2].GetComponentInChildren<OurCampItem>(), 1000);
 		Assert.Equal("战斗力", camp.powerLabel.GetComponent<Text>().text);
 		Assert.False(camp.startButton.GetComponent<Button>().interactable);
+	}
+
+	[Fact]
+	public void J31_NetworkErrorsEndLoadingAndSavingWithAMessage() {
+		Stage.Offline(() => Camp(false), nameof(Global.library_get_sprite));
+		Assert.Equal("网络出现异常", Stage.AlertShown());
+		Stage.Reset();
+		Stage.Offline(() => Camp(false), nameof(Global.fight_upload_camp));
+		Assert.Equal("网络出现异常", Stage.AlertShown());
+		Stage.Reset();
+		OurCampController camp = Camp();
+		Stage.Offline(camp.SaveOurCamp, nameof(Global.fight_upload_camp));
+		Assert.Equal("提交阵营失败", Stage.AlertShown());
+	}
+
+	[Fact]
+	public void J31_CreaturesBeyondThreePagesAreListedToo() {
+		lock (GameServer.World.Gate) GameServer.World.PlayerById(1).Sprites.AddRange(Enumerable.Range(0, 24).Select(i => new GameServer.OwnedCreature { SpriteId = 5 }));
+		Camp();
+		Assert.Equal(25, GameObject.FindGameObjectsWithTag("DragGrid").Sum(g => g.GetComponentsInChildren<OurCampItem>().Length));
 	}
 }
