@@ -87,14 +87,16 @@ public class LibraryController : MonoBehaviour
 	public void AddItemToNOOwner(SpriteLibraryModel model) {
 		GameObject itemObject = Instantiate (noSpriteItem) as GameObject;
 		itemObject.transform.SetParent (no_owner.transform);
-		itemObject.transform.localPosition = new Vector3 (nopriteItemLocalPos.x, nopriteItemLocalPos.y - items.Count * noSpriteItemHeight, 0f);
+		// Only this section's clones count, so its items start at the top and its rows are its own.
+		int index = items.FindAll (item => item.transform.parent == no_owner.transform).Count;
+		itemObject.transform.localPosition = new Vector3 (nopriteItemLocalPos.x, nopriteItemLocalPos.y - index * noSpriteItemHeight, 0f);
 		itemObject.transform.localScale = new Vector3 (1f, 1f, 1f);
 		itemObject.GetComponent<SpriteLibraryItem> ().InitWithModel (model);
 		itemObject.GetComponent<SpriteLibraryItem> ().spriteItemInfoDidClick += (SpriteLibraryModel selectedModel) => {
 			detailController.ShowDetail (model);
 		};
 		items.Add (itemObject);
-		int row = items.Count / 3 + (items.Count % 3 != 0 ? 1 : 0);
+		int row = (index + 1) / 3 + ((index + 1) % 3 != 0 ? 1 : 0);
 		if (no_ownerSize.y <= row * noSpriteItemHeight) {
 			no_owner.GetComponent<RectTransform> ().sizeDelta = new Vector2(no_ownerSize.x, row*(noSpriteItemHeight+76f));
 		}
@@ -113,7 +115,8 @@ public class LibraryController : MonoBehaviour
         if (www.error != null)
         {
             Debug.Log("error: " + www.error);
-            yield return null;
+            Destroy (loadingView.gameObject);
+            yield break;
         }
 
         JsonData jd = JsonMapper.ToObject(www.text);

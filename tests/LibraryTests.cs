@@ -40,6 +40,7 @@ public class LibraryTests {
 	static GameObject Item() {
 		SpriteLibraryItem it = Stage.Prefab("item").AddComponent<SpriteLibraryItem>();
 		GameObject go = it.gameObject;
+		go.GetComponent<RectTransform>().sizeDelta = new Vector2(100, 100);
 		Stage.Audio(go);
 		it.titleLabel = Stage.Add<Text>("title", go);
 		it.sliderView = Stage.Add<Slider>("Slider", go);
@@ -110,6 +111,7 @@ public class LibraryTests {
 		Assert.Equal("已获得精灵: 5", lib.bottomInfo.GetComponent<Text>().text);
 		Assert.Equal(new[] { "3级 12/10", "2级 3/10", "10级 5/50", "1级 0/5", "1级 2/5" }, mine.Select(i => i.titleLabel.text + " " + i.sliderLabel.text));
 		Assert.Equal(new[] { "疾风鹰", "贝塔1", "贝塔2" }, others.Select(i => i.titleLabel.text));
+		Assert.Equal(new[] { 0f, -100f, -200f, 176f }, others.Select(i => i.transform.localPosition.y).Append(lib.no_owner.GetComponent<RectTransform>().sizeDelta.y));
 		Assert.Equal(Color.white, mine[0].icon.color);
 		Assert.Equal(new Color(.5f, .5f, .5f), others[0].icon.color);
 		Assert.True(mine[0].updateButton.GetComponent<Button>().interactable);
@@ -132,7 +134,9 @@ public class LibraryTests {
 	}
 
 	[Fact]
-	public void LibraryWithAnExpiredSessionLogsOut() {
+	public void LibraryLoadEndsOnANetworkErrorAndLogsOutAnExpiredSession() {
+		Stage.Offline(() => SceneManager.LoadScene("Library"), nameof(Global.library_get_sprite));
+		Assert.Empty(Stage.Alerts);
 		PlayerPrefs.SetString(Global.cookie, "sid=expired");
 		SceneManager.LoadScene("Library");
 		Stage.Wait(() => Stage.Scene == "login");
