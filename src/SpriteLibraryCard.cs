@@ -20,7 +20,7 @@ public class SpriteLibraryCard : MonoBehaviour {
 			this.GetComponent<Image> ().color = new Color (1f, 1f, 1f, 1f);
 			// The tweens do a full turn around Y and land back at the starting angle, which reads
 			// as a flip.
-			transform.DOLocalRotate (new Vector3 (0f, 360f, 0f), 1.5f)
+			transform.DOLocalRotate (new Vector3 (0f, 360f, 0f), 1.5f, RotateMode.FastBeyond360)
 				.SetEase (Ease.InQuint);
 			transform.DOLocalMove (new Vector3 (0f, 0f, 0f), 1.5f)
 				.SetEase (Ease.InQuint);
@@ -34,7 +34,7 @@ public class SpriteLibraryCard : MonoBehaviour {
 	void CloseCard() {
 		this.GetComponent<Image> ().color = new Color (0f, 0f, 0f, 0f);
 		isOpen = false;
-		transform.DOLocalRotate (new Vector3 (0f, -360f, 0f), 1.5f)
+		transform.DOLocalRotate (new Vector3 (0f, -360f, 0f), 1.5f, RotateMode.FastBeyond360)
 			.SetEase (Ease.InQuint);
 		transform.DOLocalMove (new Vector3 (228f, 192f, 0f), 1.5f)
 			.SetEase (Ease.InQuint);

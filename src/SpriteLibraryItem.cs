@@ -103,7 +103,7 @@ public class SpriteLibraryItem : MonoBehaviour {
 		if (www.error != null)
 		{
 			Debug.Log("error: " + www.error);
-			yield return null;
+			yield break;
 		}
 		Debug.Log ("text=" + www.text);
 		JsonData jd = JsonMapper.ToObject(www.text);
@@ -132,6 +132,7 @@ public class SpriteLibraryItem : MonoBehaviour {
 				item.GetComponent<Image> ().color = new Color (0.5f, 0.5f, 0.5f, 1f);
 			}
 		}
+		www.Dispose ();
 	}
 
 	public void itemDidClick() {

@@ -62,7 +62,7 @@ public class UpdateSpriteController : MonoBehaviour {
 	private void StartAnim(){
 		// The rotation tween runs 500 seconds toward 10000 degrees, so the light keeps turning for
 		// the whole time the screen is open.
-		Tweener tweener = bgLigth.transform.DOLocalRotate(new Vector3(0, 0, 10000), 500, RotateMode.Fast);
+		Tweener tweener = bgLigth.transform.DOLocalRotate(new Vector3(0, 0, 10000), 500, RotateMode.FastBeyond360);
 		tweener.SetEase(Ease.Unset);
 	}
 

@@ -172,7 +172,9 @@ public class LibraryTests {
 
 		SpriteLibraryCard card = v.cardImageView.GetComponent<SpriteLibraryCard>();
 		card.ShowCard();
-		Host.Run(1.6f);
+		Host.Run(1.2f);
+		Assert.InRange(card.transform.localEulerAngles.y, 60f, 300f); // mid-flip
+		Host.Run(0.4f);
 		Assert.Equal(1f, v.cardImageView.color.a);
 		Assert.Equal(Vector3.zero, card.transform.localPosition);
 		Assert.Equal(3f, card.transform.localScale.x);

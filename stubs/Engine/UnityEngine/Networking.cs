@@ -80,7 +80,7 @@ namespace UnityEngine
     }
 
     // A web request a coroutine can yield: it resumes once the reply (or failure) is in.
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         volatile HttpReply reply;
         Texture2D tex;
@@ -99,6 +99,7 @@ namespace UnityEngine
         public override bool keepWaiting { get { return reply == null; } }
         public bool isDone { get { return reply != null; } }
         public float progress { get { return reply != null ? 1f : 0f; } }
+        public void Dispose() { } // the reply is managed memory: nothing native to release
 
         // null on a 2xx reply; else the status line ("404 Not Found") or the failure's message.
         public string error
