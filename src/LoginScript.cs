@@ -122,7 +122,8 @@ public class LoginScript : MonoBehaviour
 		{
 			Debug.Log ("error: " + www.error);
 			Global.ShowAlertView ("提示信息", "网络出现异常");
-			yield return null;
+			Destroy (loadingView);
+			yield break;
 		}
 		Destroy (loadingView);
 
@@ -173,7 +174,8 @@ public class LoginScript : MonoBehaviour
 		{
 			Debug.Log ("error: " + www.error);
 			Global.ShowAlertView ("提示信息", "网络出现异常");
-			yield return null;
+			Destroy (loadingView);
+			yield break;
 		}
 		Destroy (loadingView);
 
@@ -226,7 +228,7 @@ public class LoginScript : MonoBehaviour
 		Debug.Log (Global.login_phone_url);
 		loadingView = Global.ShowLoadingView("提示信息","正在加载...");
 
-		string data = "username=" + username.text + "&password=" + password.text;
+		string data = "username=" + WWW.EscapeURL(username.text) + "&password=" + WWW.EscapeURL(password.text);
 		byte[] bs = System.Text.Encoding.UTF8.GetBytes(data);
 
 		System.Collections.Generic.Dictionary<string, string> headers = new System.Collections.Generic.Dictionary<string, string>();
@@ -240,7 +242,7 @@ public class LoginScript : MonoBehaviour
 		{
 			Debug.Log ("error: " + www.error);
 			Global.ShowAlertView ("提示信息", "网络出现异常");
-			yield return null;
+			yield break;
 		}
 
 		if (www.text.Length != 0) {
@@ -301,7 +303,7 @@ public class LoginScript : MonoBehaviour
 		if (www.error != null) 
 		{
 			Debug.Log ("error: " + www.error);
-			yield return null;
+			yield break;
 		}
 
 		if (www.text.Length != 0) {

@@ -74,7 +74,7 @@ public class MainScript : MonoBehaviour {
 		// check for errors
 		if (www.error != null) {
 			Debug.Log("error: " + www.error);
-			yield return null;
+			yield break;
 		}
 		if (www.text.Length!=0){
 			Debug.Log("text: " + www.text);
