@@ -86,7 +86,8 @@ public class ForgetPassword_CheckAccount : MonoBehaviour {
 		if (www.error != null) 
 		{
 			Debug.Log ("error: " + www.error);
-			yield return null;
+			Global.ShowAlertView ("提示信息", "网络出现异常");
+			yield break;
 		}
 
 		Debug.Log ("text=" + www.text);
@@ -96,6 +97,7 @@ public class ForgetPassword_CheckAccount : MonoBehaviour {
 		if (code == "200") {
 			//获取验证码成功开始倒计时
 			onCountDown = true;
+			leaveSeconds = totalSeconds;
 			StartCoroutine(DoCountDown());
 
 		}else{
@@ -105,12 +107,13 @@ public class ForgetPassword_CheckAccount : MonoBehaviour {
 
 	//下一步
 	IEnumerator GET_CheckAccount () {
-		WWW www = new WWW(Global.reset_checkAccount_url + "/code?account="+account+"&code="+inputField.text,null,Global.cookieHeader());
+		WWW www = new WWW(Global.reset_checkAccount_url + "/code?account="+WWW.EscapeURL(account)+"&code="+WWW.EscapeURL(inputField.text),null,Global.cookieHeader());
 		yield return www;
 		if (www.error != null) 
 		{
 			Debug.Log ("error: " + www.error);
-			yield return null;
+			Global.ShowAlertView ("提示信息", "网络出现异常");
+			yield break;
 		}
 
 		Debug.Log ("text=" + www.text);
@@ -131,12 +134,12 @@ public class ForgetPassword_CheckAccount : MonoBehaviour {
 			yield return new WaitForSeconds (1);
 			leaveSeconds--;
 			// Resets to the full time once it hits zero so the next request counts down again from
-			// 60.
+			// 60, and ends only this countdown.
 			if (leaveSeconds <= 0) {
  				//重置倒计时
 				onCountDown = false;
 				leaveSeconds = totalSeconds;
- 				StopAllCoroutines ();
+ 				yield break;
 			}
 		}
 

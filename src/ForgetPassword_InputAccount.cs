@@ -29,7 +29,9 @@ public class ForgetPassword_InputAccount : MonoBehaviour {
 		if (www.error != null) 
 		{
 			Debug.Log ("error: " + www.error);
-			yield return null;
+			Destroy (loadingView.gameObject);
+			Global.ShowAlertView ("提示信息", "网络出现异常");
+			yield break;
 		}
 
 		Destroy (loadingView.gameObject);
@@ -42,11 +44,11 @@ public class ForgetPassword_InputAccount : MonoBehaviour {
 			string email =  string.Empty;
 			string tel = string.Empty;
 			// Either contact may be absent from userInfo; missing ones stay empty.
-			if (dataList["email"] != null) {
+			if (dataList.ContainsKey ("email") && dataList["email"] != null) {
 				email = dataList ["email"].ToString ();
 			}
 
-			if (dataList["telephone"] != null) {
+			if (dataList.ContainsKey ("telephone") && dataList["telephone"] != null) {
 				tel = dataList ["telephone"].ToString ();
 			}
 

@@ -37,7 +37,7 @@ public class ForgetPassword_ResetPassword : MonoBehaviour {
 		}else if (inputField.text.Length < 6){
 			Global.ShowAlertView ("提示信息","密码长度不能小于6位");
 			return;
-		}else if (inputField.text.Length >= 20){
+		}else if (inputField.text.Length > 20){
 			Global.ShowAlertView ("提示信息","密码长度不能大于20位");
 			return;
 		}else{
@@ -46,8 +46,8 @@ public class ForgetPassword_ResetPassword : MonoBehaviour {
     }
 
 	IEnumerator POST_ResetPassword () {
-		// Form-encoded body sent with PUT; values are joined unescaped.
-		string data = "code="+code+"&account="+account+"&password="+inputField.text;
+		// Form-encoded body sent with PUT; each value is escaped.
+		string data = "code="+WWW.EscapeURL(code)+"&account="+WWW.EscapeURL(account)+"&password="+WWW.EscapeURL(inputField.text);
 		byte[] bs = System.Text.Encoding.UTF8.GetBytes(data);
 
 		UnityWebRequest www = UnityWebRequest.Put (Global.reset_resetPassword_url, bs);
@@ -59,6 +59,7 @@ public class ForgetPassword_ResetPassword : MonoBehaviour {
 		if(www.isError) 
 		{
 			Debug.Log (www.error);
+			Global.ShowAlertView ("提示信息", "网络出现异常");
 		}else {
 			Debug.Log (www.downloadHandler.text);
 			JsonData jd = JsonMapper.ToObject (www.downloadHandler.text);

@@ -47,7 +47,7 @@ public class RegisterController : MonoBehaviour {
 
     /// <summary>
     /// Counts down once a second. At zero it resets leaveSeconds to totalSeconds, so the next
-    /// request starts from 60. StopAllCoroutines also stops any other coroutine on this component.
+    /// request starts from 60, and ends only this coroutine.
     /// </summary>
     IEnumerator DoCountDown(){
 		while (leaveSeconds > 0) {
@@ -56,7 +56,7 @@ public class RegisterController : MonoBehaviour {
 			if (leaveSeconds<=0){
 				onCountDown = false;
 				leaveSeconds = totalSeconds;
-				StopAllCoroutines();
+				yield break;
 			}
 		}
 	}

@@ -142,7 +142,7 @@ public class RegisterTests {
 		Stage.Wait(() => r.reset.gameObject.activeSelf);
 		Assert.Equal(" 正在为\"13800000000\"重置密码", r.reset.msgLabel.text);
 		Assert.True(r.check.getCodeButton.interactable || !r.check.onCountDown);
-		r.reset.inputField.text = "newpass1";
+		r.reset.inputField.text = "n+w&p=%1";
 		r.reset.Done();
 		Stage.Wait(() => Stage.Alerts.Any(a => a.titleLabel != null));
 		Assert.Equal("密码重置成功,请使用新密码登录", Stage.AlertShown(2));
@@ -150,7 +150,7 @@ public class RegisterTests {
 		alert.okButton.GetComponent<Button>().onClick.Invoke();
 		Assert.False(r.panel.gameObject.activeSelf);
 		Assert.True(r.input.gameObject.activeSelf && !r.reset.gameObject.activeSelf);
-		LogsIn("13800000000", "newpass1");
+		LogsIn("13800000000", "n+w&p=%1");
 	}
 
 	[Fact]
@@ -158,7 +158,7 @@ public class RegisterTests {
 		Recovery r = RecoveryPanel();
 		r.input.NextStep();
 		r.check.NextStep();
-		foreach (string password in new[] { "", "12345", "12345678901234567890" }) {
+		foreach (string password in new[] { "", "12345", "123456789012345678901" }) {
 			r.reset.inputField.text = password;
 			r.reset.Done();
 		}
@@ -184,5 +184,20 @@ public class RegisterTests {
 		r.input.NextStep();
 		Assert.Contains("4000000000", Stage.AlertShown());
 		Assert.True(r.input.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void J7_NetworkErrorsAlertAndKeepTheStep() {
+		Recovery r = RecoveryPanel();
+		r.input.inputField.text = "13800000000";
+		Stage.Offline(r.input.NextStep, nameof(Global.reset_getAccount_url));
+		Assert.Equal("网络出现异常", Stage.AlertShown());
+		Assert.True(r.input.gameObject.activeSelf);
+		Host.Run(1.1f);
+		r.panel.CheckAccount("13800000000", "13800000000", "phone");
+		r.check.inputField.text = "123456";
+		Stage.Offline(() => { r.check.GetCode(); r.check.NextStep(); }, nameof(Global.reset_phone_code_url), nameof(Global.reset_checkAccount_url));
+		Assert.Equal(2, Stage.Alerts.Count(a => a.msg == "网络出现异常"));
+		Assert.True(r.check.gameObject.activeSelf);
 	}
 }
