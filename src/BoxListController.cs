@@ -72,7 +72,7 @@ public class BoxListController : MonoBehaviour {
 			temp2=0;
 		}
 		int temp3 = temp + temp2;
-		if (contentSize.y <= items.Count*itemHeight) {
+		if (contentSize.y <= temp3*(itemHeight+50f)) {
 			content.GetComponent<RectTransform>().sizeDelta = new Vector2(contentSize.x, temp3 * (itemHeight+50f));
 		}
 
@@ -88,13 +88,14 @@ public class BoxListController : MonoBehaviour {
 		yield return www;
 		if(www.error!=null){
 			Debug.Log("error: " + www.error);
-			yield return null;
+			Destroy(loadingView);
+			yield break;
 		}
 		Debug.Log("text="+www.text);
 		JsonData jd=JsonMapper.ToObject(www.text);
 		string code = jd["code"].ToString();
+		Destroy(loadingView);
 		if (code == "200") {
-			Destroy(loadingView);
 
 			JsonData array=jd["content"]["treasureBox"];
 			if(array.Count==0){

@@ -87,6 +87,12 @@ public class EggTests {
 	}
 
 	[Fact]
+	public void EggListOfflineAndAFailedUnlockHoldNothing() {
+		Stage.Offline(() => List(), nameof(Global.box_show_url));
+		Assert.DoesNotContain(Stage.Alerts, a => a.name == "LoadingView(Clone)");
+	}
+
+	[Fact]
 	public void EggsNoneShowsTheAlertView() {
 		Stage.SignIn("13800000002", "111111");
 		BoxListController list = List();
