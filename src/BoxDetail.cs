@@ -129,7 +129,8 @@ public class BoxDetail : MonoBehaviour {
 		yield return www;
 		if(www.error!=null){
 			Debug.Log("error: " + www.error);
-			yield return null;
+			unlocked();
+			yield break;
 		}
 		Debug.Log("text="+www.text);
 		JsonData jd=JsonMapper.ToObject(www.text);
@@ -140,6 +141,8 @@ public class BoxDetail : MonoBehaviour {
 			model.boxStatus = BoxStatus.Unlocking;
 			havaCountdown = true;
 		}else{
+			// The egg does not hatch, so the slot taken by unlock is given back.
+			unlocked();
 			Global.ShowAlertView("提示信息","孵化失败");
 		}
 
@@ -154,7 +157,8 @@ public class BoxDetail : MonoBehaviour {
 		yield return www;
 		if(www.error!=null){
 			Debug.Log("error: " + www.error);
-			yield return null;
+			bgClick.interactable=true;
+			yield break;
 		}
 		Debug.Log("text="+www.text);
 		JsonData jd=JsonMapper.ToObject(www.text);
@@ -181,6 +185,8 @@ public class BoxDetail : MonoBehaviour {
 			SceneManager.LoadScene("openBox");
 		}else if(code=="210") {
 			Global.cookieIsEmptyLogout();
+		}else{
+			bgClick.interactable=true;
 		}
 
 

@@ -90,6 +90,15 @@ public class EggTests {
 	public void EggListOfflineAndAFailedUnlockHoldNothing() {
 		Stage.Offline(() => List(), nameof(Global.box_show_url));
 		Assert.DoesNotContain(Stage.Alerts, a => a.name == "LoadingView(Clone)");
+		Stage.SignIn();
+		BoxDetail[] a = Tiles(List()), b = Tiles(List());
+		Stage.Offline(() => { a[1].boxDidClick(); Host.Run(0.6f); }, nameof(Global.box_unlock_url));
+		b[0].boxDidClick();
+		Stage.Wait(() => b[0].statusLabel.text == "正在孵化");
+		a[0].boxDidClick();
+		Alert("孵化失败");
+		a[1].boxDidClick();
+		Stage.Wait(() => a[1].statusLabel.text == "正在孵化");
 	}
 
 	[Fact]
@@ -122,6 +131,8 @@ public class EggTests {
 			open.movies = new[] { "m1", "m2" };
 		});
 		BoxDetail egg = Tiles(List())[2];
+		Stage.Offline(() => { egg.boxDidClick(); Host.Run(0.6f); }, nameof(Global.box_open_url));
+		Assert.True(egg.bgClick.interactable);
 		egg.boxDidClick();
 		Host.Run(0.6f);
 		Assert.False(egg.bgClick.interactable);
