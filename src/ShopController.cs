@@ -83,9 +83,9 @@ public class ShopController : MonoBehaviour
         if (www.error != null)
         {
             UnityEngine.Debug.Log("error: " + www.error);
-            // A network error does not stop here; the text is still parsed and the loading view is
-            // destroyed.
-            yield return null;
+            // A network error ends the request; the loading view goes and the list stays empty.
+            Destroy(loadingView);
+            yield break;
         }
         UnityEngine.Debug.Log("text=" + www.text);
         JsonData jd = JsonMapper.ToObject(www.text);
@@ -178,9 +178,9 @@ public class ShopController : MonoBehaviour
         items.Add(item);
         // Ceiling division into rows of three: 7 items make 2 + 1 = 3 rows.
         int rowCount = (items.Count) / 3 + ((items.Count) % 3 != 0 ? 1 : 0);
-        // Grows only once the items would exceed the original height; each row is given its item
+        // Grows only once the rows would exceed the original height; each row is given its item
         // height plus a 50-unit gap.
-        if (contentSize.y <= items.Count * spriteItemHeight)
+        if (contentSize.y <= rowCount * (spriteItemHeight + 50))
         {
             content.GetComponent<RectTransform>().sizeDelta = new Vector2(contentSize.x, rowCount * (spriteItemHeight + 50));
         }
@@ -210,7 +210,7 @@ public class ShopController : MonoBehaviour
         items.Add(item);
         int rowCount = (items.Count) / 3 + ((items.Count) % 3 != 0 ? 1 : 0);
         // Same row rule as for sprites, but measured with the ball cell height.
-        if (contentSize.y <= items.Count * ballItemHeight)
+        if (contentSize.y <= rowCount * (ballItemHeight + 50))
         {
             content.GetComponent<RectTransform>().sizeDelta = new Vector2(contentSize.x, rowCount * (ballItemHeight + 50));
         }
@@ -240,7 +240,7 @@ public class ShopController : MonoBehaviour
         items.Add(item);
         int rowCount = (items.Count) / 3 + ((items.Count) % 3 != 0 ? 1 : 0);
         // Same row rule as for sprites, but measured with the box cell height.
-        if (contentSize.y <= items.Count * boxItemHeight)
+        if (contentSize.y <= rowCount * (boxItemHeight + 50))
         {
             content.GetComponent<RectTransform>().sizeDelta = new Vector2(contentSize.x, rowCount * (boxItemHeight + 50));
         }
@@ -255,7 +255,9 @@ public class ShopController : MonoBehaviour
         {
             // Pivot (0,0) is the bottom-left corner. The sprite covers the whole downloaded
             // texture.
-            Sprite img = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+            // Each read of www.texture makes a new texture, so it is read once.
+            Texture2D texture = www.texture;
+            Sprite img = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
             item.transform.GetComponent<Image>().sprite = img;
             item.transform.GetComponent<Image>().color = new Color(1, 1, 1, 1);
         }

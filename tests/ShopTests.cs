@@ -98,6 +98,8 @@ public class ShopTests {
 		Assert.NotNull(C<Image>(c.GetChild(0).gameObject, "bg/icon").sprite);
 		ShopBoxItem box = c.GetChild(6).GetComponent<ShopBoxItem>();
 		Assert.Equal("x 100 x 2", box.gold + " " + box.ball);
+		Stage.Offline(() => Build(), nameof(Global.shop_show_url));
+		Assert.DoesNotContain(Stage.Alerts, a => a.name == "LoadingView(Clone)");
 	}
 
 	[Fact]
