@@ -103,8 +103,9 @@ public class ShopSpriteItem : MonoBehaviour {
         if (www.error != null)
         {
             UnityEngine.Debug.Log("error: " + www.error);
-            // Does not end the coroutine; the error text is still parsed.
-            yield return null;
+            // Ends the purchase; the button can be tapped again.
+            buyButton.GetComponent<Button>().interactable = true;
+            yield break;
         }
         UnityEngine.Debug.Log("text=" + www.text);
         JsonData jd = JsonMapper.ToObject(www.text);

@@ -119,6 +119,8 @@ public class ShopTests {
 		turtle.BuyButtonDidClick();
 		Stage.Wait(() => Tx(turtle, "bg/Slider/Text") == "5/10");
 		Assert.Equal(("700", "700", 5, 700), (PlayerPrefs.GetString(Global.gold), Top("金币"), World.Owned(Me, 2).Num, Me.Gold));
+		Stage.Offline(() => turtle.BuyButtonDidClick(), nameof(Global.shop_buy_url));
+		Assert.True(turtle.buyButton.GetComponent<Button>().interactable);
 		c.GetChild(3).GetComponent<ShopSpriteItem>().BuyButtonDidClick();
 		Stage.Wait(() => Stage.Alerts.Any());
 		Host.Frame();
