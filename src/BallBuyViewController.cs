@@ -50,7 +50,9 @@ public class BallBuyViewController : MonoBehaviour {
         yield return www;
         if (www.error == null && www.progress >= 1)
         {
-            Sprite img = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+            // Each read of www.texture makes a new texture, so it is read once.
+            Texture2D texture = www.texture;
+            Sprite img = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
             item.transform.GetComponent<Image>().sprite = img;
             item.transform.GetComponent<Image>().color = new Color(1, 1, 1, 1);
         }
@@ -64,8 +66,9 @@ public class BallBuyViewController : MonoBehaviour {
         if (www.error != null)
         {
             UnityEngine.Debug.Log("error: " + www.error);
-            // Does not stop the coroutine; parsing still runs on the error response.
-            yield return null;
+            // Ends the purchase; the button can be tapped again.
+            buyButton.GetComponent<Button>().interactable = true;
+            yield break;
         }
         UnityEngine.Debug.Log("text=" + www.text);
         JsonData jd = JsonMapper.ToObject(www.text);
