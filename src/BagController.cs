@@ -57,7 +57,8 @@ public class BagController : MonoBehaviour {
 		yield return www;
 		if(www.error!=null){
 			Debug.Log("error: " + www.error);
-			yield return null;
+			Destroy(loadingView);
+			yield break;
 		}
 		Debug.Log("text="+www.text);
 		JsonData jd=JsonMapper.ToObject(www.text);
@@ -139,7 +140,9 @@ public class BagController : MonoBehaviour {
 		// If the download fails, the icon keeps the template's sprite and colour.
 		if (www.error == null && www.progress>=1)
 		{
-			Sprite img = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+			// Each read of www.texture makes a new texture, so it is read once.
+			Texture2D texture = www.texture;
+			Sprite img = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
 
 			item.GetComponent<Image>().sprite=img;
 			item.GetComponent<Image>().color=new Color(1, 1, 1, 1);
@@ -165,7 +168,8 @@ public class BagController : MonoBehaviour {
 		yield return www;
 		if(www.error!=null){
 			Debug.Log("error: " + www.error);
-			yield return null;
+			Global.ShowAlertView("提示信息","网络出现异常");
+			yield break;
 		}
 		Debug.Log("text="+www.text);
 		JsonData jd=JsonMapper.ToObject(www.text);

@@ -41,6 +41,8 @@ public class BagTests {
 
 	[Fact]
 	public void J22_BagListsBallAndGearsAndTheBallGoesToScan() {
+		Stage.Offline(() => Bag(), nameof(Global.bag_show_url));
+		Assert.DoesNotContain(Stage.Alerts, a => a.name == "LoadingView(Clone)");
 		Stage.SignIn();
 		BagController bag = Bag();
 		BagItemInfo[] rows = Rows(bag);
