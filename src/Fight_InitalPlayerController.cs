@@ -87,7 +87,8 @@ public class InitalPlayerController : MonoBehaviour
 				yield return www;
 				if (www.error != null) {
 						Debug.Log ("error: " + www.error);
-						yield return null;
+						Destroy (loadingView);
+						yield break;
 				}
 				Destroy (loadingView);
 				Debug.Log ("1text=" + www.text);

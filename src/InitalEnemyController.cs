@@ -48,11 +48,10 @@ public class InitalEnemyController : MonoBehaviour
 				loadingView = Global.ShowLoadingView ("提示信息", "正在加载中...");
 				WWW www = new WWW (Global.fight_preparePK + "/" + PlayerPrefs.GetString (Global.fight_enemy_id), null, Global.cookieHeader ());
 				yield return www;
-				// On error the coroutine still goes on to parse the body, since yield return null
-				// only waits a frame.
 				if (www.error != null) {
 						Debug.Log ("error: " + www.error);
-						yield return null;
+						Destroy (loadingView);
+						yield break;
 				}
 				Destroy (loadingView);
 				Debug.Log ("text=" + www.text);

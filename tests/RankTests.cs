@@ -154,6 +154,17 @@ public class RankTests {
 		Assert.Equal("PK", Global.GetInstance().loadName);
 	}
 
+	[Fact]
+	public void J34_PrepareOfflineEndsWithoutLoadingViews() {
+		Stage.Lookups();
+		Stage.Offline(() => {
+			Stage.Add<InitalPlayerController>("InitalPlayerController").item = Stage.Prefab("card");
+			InitalEnemyController enemy = Stage.Add<InitalEnemyController>("InitalEnemyController");
+			enemy.nameLabel = enemy.sortLabel = T(null);
+		}, nameof(Global.library_get_sprite), nameof(Global.fight_preparePK));
+		Assert.Empty(Stage.Alerts);
+	}
+
 	static GameObject[] Drops(int first, params string[] options) {
 		return new[] { 0, 1, 2 }.Select(i => {
 			Dropdown drop = Stage.Add<Dropdown>("drop");
