@@ -66,7 +66,8 @@ public class PKListController : MonoBehaviour
 				yield return www;
 				if (www.error != null) {
 						Debug.Log ("error: " + www.error);
-						yield return null;
+						Destroy (loadingView);
+						yield break;
 				}
 				Destroy (loadingView);
 				Debug.Log ("text=" + www.text);
@@ -128,16 +129,16 @@ public class PKListController : MonoBehaviour
 		IEnumerator SearchData ()
 		{
 				loadingView = Global.ShowLoadingView ("提示信息", "正在加载中...");
-				// The nickname goes into the form body unescaped, so characters such as & or =
-				// change the fields sent.
-				string jsonDataPost = "nickname=" + inputField.text;
+				// The nickname is escaped, so characters such as & or = stay in it.
+				string jsonDataPost = "nickname=" + WWW.EscapeURL (inputField.text);
 
 				byte[] bs = System.Text.Encoding.UTF8.GetBytes (jsonDataPost);
 				WWW www = new WWW (Global.fight_pk_list_search, bs, Global.cookieHeader ());
 				yield return www;
 				if (www.error != null) {
 						Debug.Log ("error: " + www.error);
-						yield return null;
+						Destroy (loadingView);
+						yield break;
 				}
 				Destroy (loadingView);
 				Debug.Log ("text=" + www.text);

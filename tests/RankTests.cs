@@ -64,6 +64,7 @@ public class RankTests {
 		Assert.True(list.searchButton.interactable);
 		Search(list, "刚");
 		Assert.Equal("小刚", Rows(list.searchContent).Single().nameLabel.text);
+		Stage.Offline(() => { Search(list, "刚"); List(); }, nameof(Global.fight_pk_list_search), nameof(Global.fight_pk_list));
 	}
 
 	[Fact]
