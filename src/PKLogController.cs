@@ -44,7 +44,8 @@ public class PKLogController : MonoBehaviour
 
         if (www.error != null) {
             Debug.Log ("error: " + www.error);
-            yield return null;
+            Global.ShowAlertView ("提示信息", "网络出现异常");
+            yield break;
         }
         Debug.Log ("text=" + www.text);
 

@@ -271,5 +271,7 @@ public class RankTests {
 		PKLogController log = Log("mailuser", "222222");
 		Stage.Wait(() => log.withoutLog.activeSelf);
 		Assert.Equal(0, log.content.transform.childCount);
+		Stage.Offline(() => Log(), nameof(Global.fight_pk_log));
+		Assert.Equal("网络出现异常", Stage.LastAlert);
 	}
 }
