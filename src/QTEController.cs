@@ -26,7 +26,7 @@ public class QTEController : MonoBehaviour {
     IEnumerator initalQTE ()
     {
         //遮挡
-        Component [] comps = QTE.GetComponentsInChildren <Component> ();
+        Component [] comps = QTE.GetComponentsInChildren <Component> (true);
         foreach (var c in comps) {
             var graphic = c as Graphic;
             if (graphic != null) {

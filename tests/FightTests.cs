@@ -262,6 +262,7 @@ public class FightTests {
 	[Fact]
 	public void J38_OnceExplainedTimeRunsOutAndTheNextSpecialAttackWorksToo() {
 		Ready();
+		Image veil = I(qc.QTE);
 		PlayerPrefs.SetInt("FirstStartQTEButtons", 1);
 		g.PlayerSpecialQTE();
 		Stage.Wait(() => Taps().Length == 4);
@@ -281,6 +282,7 @@ public class FightTests {
 		hp = g.enemyScript.HP;
 		g.PlayerSpecialQTE();
 		Stage.Wait(() => Taps().Length == 4);
+		Assert.Equal(1f, veil.color.a);
 		Stage.Wait(() => g.enemyScript.HP < hp, 20);
 	}
 
