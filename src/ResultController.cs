@@ -75,7 +75,12 @@ public class ResultController : MonoBehaviour
 
         if (www.error != null) {
             Debug.Log ("error: " + www.error);
-            yield return null;
+            Destroy (loadingView);
+            foreach (GameObject obj in players) {
+                obj.SetActive (true);
+            }
+            Global.ShowAlertView ("提示信息", "网络出现异常");
+            yield break;
         }
 
         Destroy (loadingView);

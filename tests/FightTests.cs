@@ -341,5 +341,8 @@ public class FightTests {
 		Stage.Wait(() => Shows("提交结果失败"));
 		Assert.Equal(fights, World.Data.Fights.Count);
 		Assert.Equal(3, World.PlayerById(1).Tickets);
+		rc.players = new[] { Stage.Obj("player") };
+		Stage.Offline(() => rc.StartCoroutine(rc.PostUploadResult("win", false)), nameof(Global.fight_pk_result));
+		Assert.True(Shows("网络出现异常") && rc.players[0].activeSelf);
 	}
 }
