@@ -38,6 +38,8 @@ public class picker : MonoBehaviour {
 
 	// 点击页面的交互
 	public void touchFunc(){
+        // Without the sprite data (not loaded yet, or its request failed) nothing is caught.
+        if (treasure_num == null) return;
         // JSON values are read as strings, so zero balls is the text "0".
         if (treasure_num == "0")
         {

@@ -118,6 +118,15 @@ public class ScanTests {
 	}
 
 	[Fact]
+	public void J27_WithoutSpriteDataTouchCatchesNothing() {
+		Stage.SignIn();
+		Stage.Offline(() => Scan(0), nameof(Global.scan_show_sprite_url));
+		pick.touchFunc();
+		Host.Frame();
+		Assert.True(In("idle"));
+	}
+
+	[Fact]
 	public void J27_WithoutASessionTheScanGoesToLogin() {
 		Scan(0);
 		Stage.Wait(() => Stage.Scene == "login");
