@@ -52,7 +52,7 @@ public class pickerSuccess : MonoBehaviour {
 	void startAnim()
 	{
 		// 10000 degrees over 500 seconds turns the halo about 20 degrees a second.
-		Tweener t = bgLigth.transform.DOLocalRotate(new Vector3(0,0,10000),500,RotateMode.Fast);
+		Tweener t = bgLigth.transform.DOLocalRotate(new Vector3(0,0,10000),500,RotateMode.FastBeyond360);
 		t.SetEase(Ease.Unset);
 	}
 
