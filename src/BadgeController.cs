@@ -112,7 +112,9 @@ public class BadgeController : MonoBehaviour {
         if (www.error == null && www.progress >= 1) {
             Sprite img;
             // The rect covers the whole texture, and the pivot (0, 0) is the bottom-left corner.
-            img = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+            // Each read of www.texture makes a new texture, so it is read once.
+            Texture2D texture = www.texture;
+            img = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
             item.GetComponent<Image> ().sprite = img;
             item.GetComponent<Image>().color = new Color(1, 1, 1, 1);
             item.GetComponent<BadgeItem> ().icon = img;

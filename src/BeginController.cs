@@ -54,7 +54,9 @@ public class BeginController : MonoBehaviour {
         WWW www = new WWW(url);
         yield return www;
         if(www.error == null && www.progress >=1 ) {
-            Sprite img = Sprite.Create(www.texture,new Rect(0,0,www.texture.width,www.texture.height),new Vector2(0,0));
+            // Each read of www.texture makes a new texture, so it is read once.
+            Texture2D texture = www.texture;
+            Sprite img = Sprite.Create(texture,new Rect(0,0,texture.width,texture.height),new Vector2(0,0));
 			item.GetComponent<Image>().sprite = img;
             item.GetComponent<Image>().color = new Color(1f,1f,1f,1f);
         }

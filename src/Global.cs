@@ -246,7 +246,9 @@ public class Global {
 		WWW www = new WWW(url);
 		yield return www;
 		if (www.error == null && www.progress >= 1) {
-			Sprite img = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0, 0));
+			// Each read of www.texture makes a new texture, so it is read once.
+			Texture2D texture = www.texture;
+			Sprite img = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0, 0));
 			item.sprite = img;
 			// Opaque white makes an Image that was left transparent while loading show the sprite.
 			item.color = new Color (1, 1, 1, 1);

@@ -124,7 +124,9 @@ public class SpriteLibraryItem : MonoBehaviour {
 		// Owned icons are drawn at full colour and unowned ones dimmed to half grey.
 		if (www.error == null && www.progress >= 1)
 		{
-			Sprite img = Sprite.Create(www.texture, new Rect(0, 0, www.texture.width, www.texture.height), new Vector2(0f, 0f));
+			// Each read of www.texture makes a new texture, so it is read once.
+			Texture2D texture = www.texture;
+			Sprite img = Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0f, 0f));
 			item.GetComponent<Image> ().sprite = img;
 			if (isMine) {
 				item.GetComponent<Image> ().color = new Color (1f, 1f, 1f, 1f);

@@ -72,7 +72,9 @@ public class UpdateSpriteController : MonoBehaviour {
 		// On a failed download the icon stays as it was and the drain never starts, so the
 		// background button is never enabled here.
 		if (www.error == null && www.progress >= 1) {
-			Sprite img = Sprite.Create(www.texture,new Rect(0,0,www.texture.width,www.texture.height),new Vector2(0,0));
+			// Each read of www.texture makes a new texture, so it is read once.
+			Texture2D texture = www.texture;
+			Sprite img = Sprite.Create(texture,new Rect(0,0,texture.width,texture.height),new Vector2(0,0));
 			item.transform.GetComponent<Image> ().sprite = img;
 			item.transform.GetComponent<Image> ().color = new Color (1,1,1,1);
 			Tweener tw = sprite.transform.DOScale(new Vector3(1,1,1), 1);

@@ -36,7 +36,9 @@ public class pickerSuccess : MonoBehaviour {
 		
 		if (www.error == null && www.progress >= 1.0f) {
 			// The whole texture becomes the sprite, pivoted at its bottom-left corner.
-			Sprite img = Sprite.Create(www.texture, new Rect(0f, 0f, www.texture.width, www.texture.height), new Vector2(0f, 0f));
+			// Each read of www.texture makes a new texture, so it is read once.
+			Texture2D texture = www.texture;
+			Sprite img = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), new Vector2(0f, 0f));
 			iconView.GetComponent<Image>().sprite = img;
 			// Full opacity is set only after the image arrives.
 			iconView.GetComponent<Image>().color = new Color (1, 1, 1, 1);

@@ -83,7 +83,6 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         volatile HttpReply reply;
-        Texture2D tex;
 
         public WWW(string url) : this(url, null, null) { }
         public WWW(string url, byte[] postData, Dictionary<string, string> headers)
@@ -129,18 +128,14 @@ namespace UnityEngine
             }
         }
 
-        // Size read from the PNG or JPEG header; like the engine, an 8x8 texture when the body is no image.
+        // Like the engine, each read makes a new texture: its size read from the PNG or JPEG header, 8x8 when the body is no image.
         public Texture2D texture
         {
             get
             {
-                if (tex == null && reply != null)
-                {
-                    int w, h;
-                    if (!ImageSize(bytes, out w, out h)) { w = 8; h = 8; }
-                    tex = new Texture2D(w, h);
-                }
-                return tex ?? new Texture2D(8, 8);
+                int w, h;
+                if (!ImageSize(bytes, out w, out h)) { w = 8; h = 8; }
+                return new Texture2D(w, h);
             }
         }
 
