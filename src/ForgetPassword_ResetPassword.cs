@@ -65,12 +65,15 @@ public class ForgetPassword_ResetPassword : MonoBehaviour {
 			JsonData jd = JsonMapper.ToObject (www.downloadHandler.text);
 
 			GameObject alertView = Global.ShowAlertViewWithButton ("提示信息",jd["msg"].ToString());
-			// Closing the alert returns the recovery panel to its first view and hides it.
-			alertView.GetComponent<AlertViewController> ().okButton.GetComponent<Button> ().onClick.AddListener (delegate() {
-				//关闭找回密码页面
-				forgetPassword.GetComponent<ForgetPasswordController> ().Close ();
-				forgetPassword.SetActive (false);
-			});
+			// Once the server accepts the reset, closing the alert returns the recovery panel to its
+			// first view and hides it; a refusal leaves the panel open.
+			if (jd ["code"].ToString () == "200") {
+				alertView.GetComponent<AlertViewController> ().okButton.GetComponent<Button> ().onClick.AddListener (delegate() {
+					//关闭找回密码页面
+					forgetPassword.GetComponent<ForgetPasswordController> ().Close ();
+					forgetPassword.SetActive (false);
+				});
+			}
 		}
 	}
 }
