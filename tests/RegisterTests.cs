@@ -91,7 +91,8 @@ public class RegisterTests {
 
 		register.phoneNumberLabel.text = "13800000000";
 		register.GetPhoneCode();
-		Stage.Wait(() => Stage.Alerts.Length == 3);
+		Stage.Wait(() => Host.Logs.Contains("该手机号已注册")); // the code request's reply; alerts go after 1 s
+		Assert.Equal("该手机号已注册", Stage.Alerts.Last().msg);
 		Assert.True(button.interactable);
 	}
 
@@ -145,7 +146,7 @@ public class RegisterTests {
 		r.reset.inputField.text = "n+w&p=%1";
 		r.reset.Done();
 		Stage.Wait(() => Stage.Alerts.Any(a => a.titleLabel != null));
-		Assert.Equal("密码重置成功,请使用新密码登录", Stage.AlertShown(2));
+		Assert.Equal("密码重置成功,请使用新密码登录", Stage.AlertShown());
 		AlertViewController alert = Stage.Alerts.Last();
 		alert.okButton.GetComponent<Button>().onClick.Invoke();
 		Assert.False(r.panel.gameObject.activeSelf);
