@@ -42,7 +42,7 @@ public class BagTests {
 	[Fact]
 	public void J22_BagListsBallAndGearsAndTheBallGoesToScan() {
 		Stage.Offline(() => Bag(), nameof(Global.bag_show_url));
-		Assert.DoesNotContain(Stage.Alerts, a => a.name == "LoadingView(Clone)");
+		Assert.False(Stage.Loading);
 		Stage.SignIn();
 		BagController bag = Bag();
 		BagItemInfo[] rows = Rows(bag);

@@ -89,7 +89,7 @@ public class EggTests {
 	[Fact]
 	public void EggListOfflineAndAFailedUnlockHoldNothing() {
 		Stage.Offline(() => List(), nameof(Global.box_show_url));
-		Assert.DoesNotContain(Stage.Alerts, a => a.name == "LoadingView(Clone)");
+		Assert.False(Stage.Loading);
 		Stage.SignIn();
 		BoxDetail[] a = Tiles(List()), b = Tiles(List());
 		Stage.Offline(() => { a[1].boxDidClick(); Host.Run(0.6f); }, nameof(Global.box_unlock_url));

@@ -99,7 +99,7 @@ public class ShopTests {
 		ShopBoxItem box = c.GetChild(6).GetComponent<ShopBoxItem>();
 		Assert.Equal("x 100 x 2", box.gold + " " + box.ball);
 		Stage.Offline(() => Build(), nameof(Global.shop_show_url));
-		Assert.DoesNotContain(Stage.Alerts, a => a.name == "LoadingView(Clone)");
+		Assert.False(Stage.Loading);
 	}
 
 	[Fact]

@@ -97,9 +97,12 @@ public static class Stage {
 
 	public static string LastAlert { get { return Alerts.Last().msgLabel.GetComponent<Text>().text; } }
 
-	/// <summary>Waits until count alerts are up, no loading view, and the last shows its message; returns that message.</summary>
-	public static string AlertShown(int count = 1) {
-		Wait(() => Alerts.Length >= count && LastAlert.Length > 0 && !Alerts.Any(a => a.name == "LoadingView(Clone)"));
+	/// <summary>Whether a loading view is up under the canvas.</summary>
+	public static bool Loading { get { return Alerts.Any(a => a.name == "LoadingView(Clone)"); } }
+
+	/// <summary>Waits until an alert is up, no loading view, and the last shows its message; returns that message.</summary>
+	public static string AlertShown() {
+		Wait(() => Alerts.Length > 0 && LastAlert.Length > 0 && !Loading);
 		return LastAlert;
 	}
 
