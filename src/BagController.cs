@@ -39,7 +39,7 @@ public class BagController : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		StartCoroutine(IPostDataForBadge());
+		StartCoroutine(IPostDataForBag());
 		// The request coroutine yields before it builds any row, so these template sizes are read
 		// before the first AddItemForBag.
 		contentSize=content.GetComponent<RectTransform>().sizeDelta;
@@ -47,7 +47,7 @@ public class BagController : MonoBehaviour {
 		itemLocalPos=item.transform.localPosition;
 	}
 
-	IEnumerator IPostDataForBadge(){
+	IEnumerator IPostDataForBag(){
 		
 		GameObject loadingView=Global.ShowLoadingView("提示信息","正在加载中...");
 

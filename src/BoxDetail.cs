@@ -33,7 +33,7 @@ public class BoxDetail : MonoBehaviour {
 	public Color unlockedColor;
 
 	private float countdown;
-	private bool havaCountdown;
+	private bool haveCountdown;
 
 	// Use this for initialization
 	void Start () {
@@ -49,10 +49,10 @@ public class BoxDetail : MonoBehaviour {
 			boxBackground.color=unlockingColor;
 			statusLabel.text="正在孵化";
 			needTimeLabel.text = SecondToDateString(((int)countdown).ToString());
-		} else if (havaCountdown) {
+		} else if (haveCountdown) {
 			// Clearing the flag first makes this branch run once per countdown, so unlocked
 			// releases the shared slot only once.
-			havaCountdown = !havaCountdown;
+			haveCountdown = !haveCountdown;
 			model.boxStatus = BoxStatus.Unlocked;
 			initWithModel (model);
 			unlocked ();
@@ -83,7 +83,7 @@ public class BoxDetail : MonoBehaviour {
 			statusLabel.text="正在孵化";
 			// For a hatching egg, needTime holds the remaining seconds, not the full time.
 			countdown=float.Parse(this.model.needTime);
-			havaCountdown = true;
+			haveCountdown = true;
 			break;
 		case BoxStatus.Unlocked:
 			needTimeLabel.text = "打开";
@@ -139,7 +139,7 @@ public class BoxDetail : MonoBehaviour {
 			Debug.Log("开始解锁");
 			countdown=float.Parse(model.needTime);
 			model.boxStatus = BoxStatus.Unlocking;
-			havaCountdown = true;
+			haveCountdown = true;
 		}else{
 			// The egg does not hatch, so the slot taken by unlock is given back.
 			unlocked();

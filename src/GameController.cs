@@ -190,13 +190,13 @@ public class GameController : MonoBehaviour
         {
             this.QTEController = QTEControllerObject.GetComponent<QTEController>();
         }
-        this.QTEController.complete += QTEController_QTESusscss;
+        this.QTEController.complete += QTEController_QTESuccess;
         this.QTEController.QTE_StartClickButtons();
     }
 
-    private void QTEController_QTESusscss(float multiple)
+    private void QTEController_QTESuccess(float multiple)
     {
-        this.QTEController.complete -= QTEController_QTESusscss;
+        this.QTEController.complete -= QTEController_QTESuccess;
         this.multiple = multiple;
         
         GameObject superAttackObject;

@@ -23,7 +23,7 @@ public class LibraryController : MonoBehaviour
 	private Vector3 spriteItemLocalPos;
 	public GameObject noSpriteItem;
 	private float noSpriteItemHeight;
-	private Vector3 nopriteItemLocalPos;
+	private Vector3 noSpriteItemLocalPos;
 	private List<GameObject> items = new List<GameObject>();
 	private Vector3 itemLocalPos;
 	public GameObject bottomInfo;
@@ -51,7 +51,7 @@ public class LibraryController : MonoBehaviour
         noSpriteItemHeight = noSpriteItem.GetComponent<RectTransform>().rect.height;
         Debug.Log("spriteItemHeight="+spriteItemHeight+" noSpriteItemHeight"+noSpriteItemHeight);
         spriteItemLocalPos = spriteItem.transform.localPosition;
-        nopriteItemLocalPos = noSpriteItem.transform.localPosition;
+        noSpriteItemLocalPos = noSpriteItem.transform.localPosition;
     }
 
 	/// <summary>
@@ -89,7 +89,7 @@ public class LibraryController : MonoBehaviour
 		itemObject.transform.SetParent (no_owner.transform);
 		// Only this section's clones count, so its items start at the top and its rows are its own.
 		int index = items.FindAll (item => item.transform.parent == no_owner.transform).Count;
-		itemObject.transform.localPosition = new Vector3 (nopriteItemLocalPos.x, nopriteItemLocalPos.y - index * noSpriteItemHeight, 0f);
+		itemObject.transform.localPosition = new Vector3 (noSpriteItemLocalPos.x, noSpriteItemLocalPos.y - index * noSpriteItemHeight, 0f);
 		itemObject.transform.localScale = new Vector3 (1f, 1f, 1f);
 		itemObject.GetComponent<SpriteLibraryItem> ().InitWithModel (model);
 		itemObject.GetComponent<SpriteLibraryItem> ().spriteItemInfoDidClick += (SpriteLibraryModel selectedModel) => {
@@ -142,7 +142,7 @@ public class LibraryController : MonoBehaviour
 			// Unowned entries carry no level or card counts, so those fields are empty strings.
 			for (int i = 0; i < notMySpriteArray.Count; i++) {
 				SpriteLibraryModel model = new SpriteLibraryModel ();
-				model.namename = notMySpriteArray [i] ["name"].ToString ();
+				model.name = notMySpriteArray [i] ["name"].ToString ();
 				model.level = string.Empty;
 				model.attribute = notMySpriteArray [i] ["faction_name"].ToString ();
 				model.desc = notMySpriteArray [i] ["description"].ToString ();
@@ -182,7 +182,7 @@ public class LibraryController : MonoBehaviour
 	/// </summary>
 	SpriteLibraryModel SetModel(JsonData mySpriteArray, int i) {
 		SpriteLibraryModel model = new SpriteLibraryModel ();
-		model.namename = mySpriteArray [i] ["name"].ToString ();
+		model.name = mySpriteArray [i] ["name"].ToString ();
 		model.level = mySpriteArray [i] ["spriteLevel"].ToString ();
 		model.attribute = mySpriteArray [i] ["faction_name"].ToString ();
 		model.desc = mySpriteArray [i] ["description"].ToString ();

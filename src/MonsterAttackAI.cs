@@ -156,9 +156,9 @@ public class MonsterAttackAI : MonoBehaviour
 
         // Float Random.Range includes both ends. The cast truncates, so a range of (10, 20) yields
         // 20 only when exactly 20 is rolled.
-        int damaeg = (int)UnityEngine.Random.Range(gameController.enemyScript.normalAttack.x, gameController.enemyScript.normalAttack.y);
+        int damage = (int)UnityEngine.Random.Range(gameController.enemyScript.normalAttack.x, gameController.enemyScript.normalAttack.y);
 
-        StartCoroutine(gameController.playerScript.Damage(damaeg));
+        StartCoroutine(gameController.playerScript.Damage(damage));
     }
 
     //特殊攻击 
@@ -185,18 +185,18 @@ public class MonsterAttackAI : MonoBehaviour
         AnimationSpecialAttack();
         EnemyAction();
 
-        float damaeg = UnityEngine.Random.Range(gameController.enemyScript.specialAttack.x, gameController.enemyScript.specialAttack.y);
+        float damage = UnityEngine.Random.Range(gameController.enemyScript.specialAttack.x, gameController.enemyScript.specialAttack.y);
         // Special damage is the base roll times 1.5–2.0. For example, 30 × 1.8 = 54, truncated
         // before the matchup factor.
         float multiple = UnityEngine.Random.Range(1.5f, 2.0f);
 
-        Debug.Log("damage = " + damaeg + " multiple = " + multiple);
+        Debug.Log("damage = " + damage + " multiple = " + multiple);
         SC_shakeCamera.shakeCamera();
 
-        StartCoroutine(gameController.playerScript.Damage((int)(damaeg * multiple)));
+        StartCoroutine(gameController.playerScript.Damage((int)(damage * multiple)));
 
-        SuperAttackController sender1 = sender as SuperAttackController;
-        sender1.moveEnd -= SuperAttackController_moveEnd;
+        SuperAttackController superAttackController = sender as SuperAttackController;
+        superAttackController.moveEnd -= SuperAttackController_moveEnd;
     }
 
     public void AttackEnd()

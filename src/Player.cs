@@ -139,9 +139,9 @@ public class Player : MonoBehaviour
         AnimationAttack();
         PlayerAction();
 
-        int damaeg = (int)UnityEngine.Random.Range(gameController.playerScript.normalAttack.x, gameController.playerScript.normalAttack.y);
+        int damage = (int)UnityEngine.Random.Range(gameController.playerScript.normalAttack.x, gameController.playerScript.normalAttack.y);
 
-        StartCoroutine(gameController.enemyScript.Damage(damaeg));
+        StartCoroutine(gameController.enemyScript.Damage(damage));
     }
 
     //特殊攻击 
@@ -157,9 +157,9 @@ public class Player : MonoBehaviour
         SC_shakeCamera.shakeCamera();
 
         // The roll is truncated before multiplying: 25 × 1.5 = 37.5, which then becomes 37.
-        int damaeg = (int)UnityEngine.Random.Range(gameController.playerScript.specialAttack.x, gameController.playerScript.specialAttack.y);
+        int damage = (int)UnityEngine.Random.Range(gameController.playerScript.specialAttack.x, gameController.playerScript.specialAttack.y);
 
-        StartCoroutine(gameController.enemyScript.Damage((int)(damaeg * multiple)));
+        StartCoroutine(gameController.enemyScript.Damage((int)(damage * multiple)));
     }
 
     public void AttackEnd()

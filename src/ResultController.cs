@@ -41,8 +41,8 @@ public class ResultController : MonoBehaviour
             data ["id"] = model.id;
             data ["name"] = WWW.EscapeURL (model.name);
             data ["level"] = model.level;
-            string jsonSting = data.ToJson ();
-            arrList.Add (jsonSting);
+            string itemJson = data.ToJson ();
+            arrList.Add (itemJson);
         }
 
         string jsonString = string.Join (",", (string [])arrList.ToArray (typeof(string)));

@@ -48,7 +48,7 @@ public class SpriteLibraryDetailView : MonoBehaviour {
 	}
 
 	public void InitWithModel(SpriteLibraryModel model) {
-		this.nameLabel.text = model.namename;
+		this.nameLabel.text = model.name;
 		this.levelLabel.text = "Lv." + model.level;
 		this.attributeLabel.text = model.attribute;
 		this.normalAttackLabel.text = "普通攻击";

@@ -42,7 +42,7 @@ public class SpriteLibraryItem : MonoBehaviour {
 		this.iconUrl = model.iconImg;
 		this.spriteID = model.id;
 		this.isMine = model.isMine;
-		this.name = model.namename;
+		this.name = model.name;
 		this.currentCardCount = model.num;
 		this.needCardCount = model.needNum;
 		this.level = model.level;
@@ -58,7 +58,7 @@ public class SpriteLibraryItem : MonoBehaviour {
 				updateButton.GetComponentInChildren<Text> (true).text = "最高等级";
 			}
 		} else {
-			titleLabel.text = model.namename;
+			titleLabel.text = model.name;
 			StartCoroutine (IGetTexture (icon.gameObject, model.iconImg));
 		}
 	}
@@ -84,7 +84,7 @@ public class SpriteLibraryItem : MonoBehaviour {
 		// stays disabled.
 		updateButton.GetComponent<Button> ().interactable = false;
 		SpriteLibraryItem.static_updateModel = new SpriteLibraryModel ();
-		SpriteLibraryItem.static_updateModel.namename = this.name;
+		SpriteLibraryItem.static_updateModel.name = this.name;
 		SpriteLibraryItem.static_updateModel.id = this.spriteID;
 		SpriteLibraryItem.static_updateModel.iconImg = this.iconUrl;
 		SpriteLibraryItem.static_updateModel.num = this.currentCardCount;

@@ -5,7 +5,7 @@ using UnityEngine;
 /// reply. Numbers stay strings, as the server sends them.
 /// </summary>
 public class SpriteLibraryModel {
-	public string namename;
+	public string name;
 	public string level;
 	public string attribute;
 	public string desc;

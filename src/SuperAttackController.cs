@@ -15,10 +15,10 @@ public class SuperAttackController : MonoBehaviour {
         transform.position = new Vector2(-2.5f, -4f);
         transform.localScale = new Vector3(0.5f, 0.5f, 0.5f);
 
-        StartCoroutine(DestroySupperAttack());
+        StartCoroutine(DestroySuperAttack());
 	}
 	
-    private IEnumerator DestroySupperAttack()
+    private IEnumerator DestroySuperAttack()
     {
         yield return new WaitForSeconds(1.0f);
 

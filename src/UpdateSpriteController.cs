@@ -33,7 +33,7 @@ public class UpdateSpriteController : MonoBehaviour {
 
 	private void SetInfo(){
 		SpriteLibraryModel item = SpriteLibraryItem.static_updateModel;
-		string name = item.namename;
+		string name = item.name;
 		string iconImgUrl = item.iconImg;
 		level = item.level;
 		needCount = item.needNum;
