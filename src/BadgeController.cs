@@ -92,9 +92,9 @@ public class BadgeController : MonoBehaviour {
 
 		// Rows round up: count / 3, plus one for a partial row. For example, 7 items give 2 + 1 =
 		// 3 rows.
-		int val1 = items.Count / 3;
-		int val2 = items.Count % 3 != 0 ? 1 : 0;
-		int row = val1 + val2;
+		int fullRows = items.Count / 3;
+		int partialRow = items.Count % 3 != 0 ? 1 : 0;
+		int row = fullRows + partialRow;
 
 
 		// Content grows only once the items reach its starting height. For example, 3 rows give 3

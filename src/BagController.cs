@@ -123,11 +123,10 @@ public class BagController : MonoBehaviour {
 		StartCoroutine(IGetTexture(item.transform.Find("icon").gameObject,itemInfo.picUrl));
 		items.Add(item);
 
-		int temp=items.Count;
 		// Content grows only once the rows fill its original height. It then becomes
 		// count*(itemHeight+10): 5 rows of 100 give 550.
 		if (contentSize.y <= items.Count*itemHeight) {
-			content.GetComponent<RectTransform>().sizeDelta = new Vector2(contentSize.x, temp * (itemHeight+10f));
+			content.GetComponent<RectTransform>().sizeDelta = new Vector2(contentSize.x, items.Count * (itemHeight+10f));
 		}
 
 	}

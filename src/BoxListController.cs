@@ -64,16 +64,16 @@ public class BoxListController : MonoBehaviour {
 
 		// Tiles are laid out three per row, so 7 tiles make 3 rows. With itemHeight 200 that gives
 		// 3*(200+50) = 750.
-		int temp=items.Count/3;
-		int temp2;
+		int fullRows=items.Count/3;
+		int partialRow;
 		if (items.Count%3 !=0) {
-			temp2=1;
+			partialRow=1;
 		}else{
-			temp2=0;
+			partialRow=0;
 		}
-		int temp3 = temp + temp2;
-		if (contentSize.y <= temp3*(itemHeight+50f)) {
-			content.GetComponent<RectTransform>().sizeDelta = new Vector2(contentSize.x, temp3 * (itemHeight+50f));
+		int rows = fullRows + partialRow;
+		if (contentSize.y <= rows*(itemHeight+50f)) {
+			content.GetComponent<RectTransform>().sizeDelta = new Vector2(contentSize.x, rows * (itemHeight+50f));
 		}
 
 	}

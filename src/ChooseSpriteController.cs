@@ -31,12 +31,6 @@ public class ChooseSpriteController : MonoBehaviour
 			string enemyName = this.enemyNameObject [i].GetComponent<Dropdown> ().options [this.enemyNameObject [i].GetComponent<Dropdown> ().value].text; 
 			string enemyLevel = this.enemyLevelObject [i].GetComponent<Dropdown> ().options [this.enemyLevelObject [i].GetComponent<Dropdown> ().value].text; 
 
-			// Enemy power is the level text with "00" appended, so level "5" gives power "500";
-			// this is string building, not arithmetic.
-			string n = this.enemyLevelObject [i].GetComponent<Dropdown> ().options [this.enemyLevelObject [i].GetComponent<Dropdown> ().value].text + "00";
-
-
-
 			Sprite enemyImg = this.enemyNameObject [i].GetComponent<Dropdown> ().options [this.enemyNameObject [i].GetComponent<Dropdown> ().value].image; 
 
 			string playerName = this.playerNameObject [i].GetComponent<Dropdown> ().options [this.playerNameObject [i].GetComponent<Dropdown> ().value].text; 
@@ -44,18 +38,20 @@ public class ChooseSpriteController : MonoBehaviour
 
 
 
-			SpriteInfo spriteInfo = new SpriteInfo ();
-			spriteInfo.name = enemyName;
-			spriteInfo.level = enemyLevel;
-			spriteInfo.spriteIcon = enemyImg;
-			spriteInfo.power = n;
-			ChooseSpriteController.static_enemySprites.Add (spriteInfo);
+			SpriteInfo enemySpriteInfo = new SpriteInfo ();
+			enemySpriteInfo.name = enemyName;
+			enemySpriteInfo.level = enemyLevel;
+			enemySpriteInfo.spriteIcon = enemyImg;
+			// Enemy power is the level text with "00" appended, so level "5" gives power "500";
+			// this is string building, not arithmetic.
+			enemySpriteInfo.power = enemyLevel + "00";
+			ChooseSpriteController.static_enemySprites.Add (enemySpriteInfo);
 
-			SpriteInfo spriteInfo2 = new SpriteInfo ();
-			spriteInfo2.name = playerName;
-			spriteInfo2.level = playerLevel;
+			SpriteInfo playerSpriteInfo = new SpriteInfo ();
+			playerSpriteInfo.name = playerName;
+			playerSpriteInfo.level = playerLevel;
 			// Player entries carry only name and level, without icon or power.
-			ChooseSpriteController.static_playerSprites.Add (spriteInfo2);
+			ChooseSpriteController.static_playerSprites.Add (playerSpriteInfo);
 		}
 
 		// The static lists are rebuilt before the scene load so the next scene reads this

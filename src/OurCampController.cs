@@ -34,8 +34,8 @@ public class OurCampController : MonoBehaviour
     private AllAttrController attrController;
     #endregion
 
-    private int count = 20;
-    private int x = 8;
+    private int minItemCount = 20;
+    private int itemsPerPage = 8;
 
     public List<MySpriteInfo> itemDatas = new List<MySpriteInfo>();
     private List<MySpriteInfo> myCampSprite = new List<MySpriteInfo>();
@@ -166,7 +166,7 @@ public class OurCampController : MonoBehaviour
     private void SetupMySprite()
     {
         // At least ceil(20 / 8) = 3 pages, and as many more as the creatures fill.
-        int pagecount = Mathf.CeilToInt((float)Mathf.Max(count, itemDatas.Count) / (float)x);
+        int pagecount = Mathf.CeilToInt((float)Mathf.Max(minItemCount, itemDatas.Count) / itemsPerPage);
         Debug.Log("pagecount = " + pagecount);
 
         for (int i = 0; i < pagecount; i++)
@@ -178,9 +178,9 @@ public class OurCampController : MonoBehaviour
         {
             List<MySpriteInfo> listItemData = new List<MySpriteInfo>();
 
-            // Page i takes items i*x to i*x+x-1, cut at the list end. With 10 items, page 0 gets
-            // 0–7, page 1 gets 8–9 and page 2 is empty.
-            for (int n = i * x; n < i * x + x && n < itemDatas.Count; n++)
+            // Page i takes the itemsPerPage items from i*itemsPerPage on, cut at the list end. With 10
+            // items, page 0 gets 0–7, page 1 gets 8–9 and page 2 is empty.
+            for (int n = i * itemsPerPage; n < i * itemsPerPage + itemsPerPage && n < itemDatas.Count; n++)
             {
                 listItemData.Add(itemDatas[n]);
             }
@@ -271,7 +271,7 @@ public class OurCampController : MonoBehaviour
         }
         // ids holds strings, so ToArray(typeof(string)) yields string[]. For example, this gives
         // "12,7,30".
-        string strid = string.Join(",", ((string[])(ids.ToArray(typeof(string)))));
+        string strid = string.Join(",", (string[])ids.ToArray(typeof(string)));
 
         StartCoroutine(Post_SaveCamp(strid));
     }

@@ -188,9 +188,9 @@ public class PKListController : MonoBehaviour
 				_itemGO.GetComponent<PKListUserItem> ().InitWithModel (model);
 				items.Add (_itemGO);
 				// Rows are three items each, rounded up: 7 items give 2 + 1 = 3 rows.
-				int c = items.Count / 3;
-				int m = items.Count % 3 > 0 ? 1 : 0;
-				int allRows = c + m;
+				int fullRows = items.Count / 3;
+				int partialRow = items.Count % 3 > 0 ? 1 : 0;
+				int allRows = fullRows + partialRow;
 				// Content height only grows once the items reach the starting height; each row
 				// then takes itemHeight plus 43 units of spacing.
 				if (searchContentSize.y <= items.Count * itemHeight) {
@@ -207,9 +207,9 @@ public class PKListController : MonoBehaviour
 			
 				_itemGO.GetComponent<PKListUserItem> ().InitWithModel (model);
 				items.Add (_itemGO);
-				int c = items.Count / 3;
-				int m = items.Count % 3 > 0 ? 1 : 0;
-				int allRows = c + m;
+				int fullRows = items.Count / 3;
+				int partialRow = items.Count % 3 > 0 ? 1 : 0;
+				int allRows = fullRows + partialRow;
 				// Same three-per-row sizing as the search list, applied to the main ranking
 				// content.
 				if (contentSize.y <= items.Count * itemHeight) {

@@ -91,11 +91,11 @@ public class PKLogController : MonoBehaviour
 
         items.Add (newItem);
 
-        int rows = items.Count / 3;
-        int result = items.Count % 3;
-        int col = rows + (result != 0 ? 1 : 0);
+        int fullRows = items.Count / 3;
+        int remainder = items.Count % 3;
+        int rows = fullRows + (remainder != 0 ? 1 : 0);
         if (contentSize.y <= items.Count * itemHeight) {
-            content.GetComponent<RectTransform> ().sizeDelta = new Vector2 (contentSize.x, col * (itemHeight + 43));
+            content.GetComponent<RectTransform> ().sizeDelta = new Vector2 (contentSize.x, rows * (itemHeight + 43));
         }
     }
 
