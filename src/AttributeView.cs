@@ -19,7 +19,7 @@ public class AttributeView : MonoBehaviour
     {
         transform.DOScale(Vector3.one, 0.25f).OnComplete(() =>
         {
-            StartCoroutine(Hide()); return;
+            StartCoroutine(Hide());
         });
 
         multipleLabel.text = "伤害 x" + (float)Math.Round(multiple, 1);

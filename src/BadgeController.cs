@@ -76,7 +76,7 @@ public class BadgeController : MonoBehaviour {
 
     private void AddItemForBadge(string name, string description, string icon)
 	{
-		GameObject gameObj = GameObject.Instantiate (item) as GameObject;
+		GameObject gameObj = GameObject.Instantiate (item);
 		gameObj.transform.parent = content.transform;
 		gameObj.transform.localScale = new Vector3 (1f, 1f, 1f);
 		// Each item sits itemHeight below the previous one. The third item, added after two

@@ -29,7 +29,7 @@ public class CodeBoxSpecialEffect : MonoBehaviour
         if (specialEffects != null)
         {
             //<! 播放粒子特效
-            GameObject specialEffect = Instantiate(specialEffects, initalPoint.position, initalPoint.rotation) as GameObject;
+            GameObject specialEffect = Instantiate(specialEffects, initalPoint.position, initalPoint.rotation);
             // Parented after spawning at the point's position and rotation, so the effect follows
             // the node. Each call adds another instance.
             specialEffect.transform.SetParent(initalPoint); //<! 挂到父节点下

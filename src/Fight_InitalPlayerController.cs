@@ -128,7 +128,7 @@ public class InitalPlayerController : MonoBehaviour
 
 		private void AddItem (SpriteInfo spriteInfo)
 		{
-				GameObject _itemGO = GameObject.Instantiate (item) as GameObject;
+				GameObject _itemGO = GameObject.Instantiate (item);
 				_itemGO.transform.parent = content.transform;
 				_itemGO.transform.localScale = new Vector3 (1, 1, 1);
 

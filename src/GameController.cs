@@ -200,7 +200,7 @@ public class GameController : MonoBehaviour
         this.multiple = multiple;
         
         GameObject superAttackObject;
-        superAttackObject = UnityEngine.Object.Instantiate(playerSpineInfo.superAttackPrefab, Vector2.zero, Quaternion.identity) as GameObject;
+        superAttackObject = UnityEngine.Object.Instantiate(playerSpineInfo.superAttackPrefab, Vector2.zero, Quaternion.identity);
         SuperAttackController superAttackController = superAttackObject.GetComponent<SuperAttackController>();
         superAttackController.moveEnd += SuperAttackController_moveEnd;
 

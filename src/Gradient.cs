@@ -56,7 +56,7 @@ public class Gradient : BaseMeshEffect
 			// Blend factor = (y - bottomY) / height. With bottom -10 and top 30, a vertex at 10
 			// gives 0.5, halfway between the colours.
 			Color32 color = Color32.Lerp (bottomColor, topColor, (vertex.position.y - bottomY) / uiElementHeight);
-			(vertex.color) = color;
+			vertex.color = color;
 			vh.SetUIVertex (vertex, i);
 		}
 	}

@@ -131,11 +131,11 @@ public class InitalController : MonoBehaviour {
         Debug.Log("初始化我方精灵");
 
 		GameObject objBall;
-		objBall = UnityEngine.Object.Instantiate(ballPrefab,mPlayer.transform.position, Quaternion.identity) as GameObject;
+		objBall = UnityEngine.Object.Instantiate(ballPrefab,mPlayer.transform.position, Quaternion.identity);
 		objBall.transform.SetParent(mPlayer);
         
 		objBall.GetComponent<SpriteBallController>().BallAnimationPlayComplete += (object sender, EventArgs e) =>{
-            GameObject obj = UnityEngine.Object.Instantiate(spritePrefab, mPlayer.transform.position, Quaternion.identity) as GameObject;
+            GameObject obj = UnityEngine.Object.Instantiate(spritePrefab, mPlayer.transform.position, Quaternion.identity);
             obj.transform.SetParent(mPlayer);
 
             if (!obj.GetComponent<Player>())
@@ -178,12 +178,12 @@ public class InitalController : MonoBehaviour {
         Debug.Log("初始化敌方精灵");
 
         GameObject objBall;
-		objBall = UnityEngine.Object.Instantiate(ballPrefab,mEnemy.transform.position, Quaternion.identity) as GameObject;
+		objBall = UnityEngine.Object.Instantiate(ballPrefab,mEnemy.transform.position, Quaternion.identity);
 		objBall.transform.SetParent(mEnemy);
 
 		objBall.GetComponent<SpriteBallController>().BallAnimationPlayComplete += (object sender, EventArgs e) => {
 
-            GameObject obj = UnityEngine.Object.Instantiate(spritePrefab, mEnemy.transform.position, Quaternion.identity) as GameObject;
+            GameObject obj = UnityEngine.Object.Instantiate(spritePrefab, mEnemy.transform.position, Quaternion.identity);
             obj.transform.SetParent(mEnemy);
 
             if (!obj.GetComponent<MonsterAttackAI>())

@@ -97,7 +97,7 @@ public class InitalEnemyController : MonoBehaviour
 								PlayerPrefs.SetString (Global.fight_enemy_power, power.ToString ());
 
 
-								GameObject sprite = (GameObject)Instantiate (enemySpriteItem, girds [i].transform.position, Quaternion.identity) as GameObject;
+								GameObject sprite = Instantiate (enemySpriteItem, girds [i].transform.position, Quaternion.identity);
 								sprite.transform.SetParent (girds [i].transform);
 								sprite.transform.localScale = new Vector3 (1, 1, 1);
 								sprite.GetComponent<EnemySpriteItem> ().InitWithModel (info);

@@ -59,7 +59,7 @@ public class LibraryController : MonoBehaviour
 	/// it.
 	/// </summary>
 	public void AddItemToOwner(SpriteLibraryModel model) {
-		GameObject itemObject = Instantiate (spriteItem) as GameObject;
+		GameObject itemObject = Instantiate (spriteItem);
 		itemObject.transform.SetParent (owner.transform);
 		// items holds both owned and unowned clones, so this offset is based on the combined count
 		// so far, not on this section alone.
@@ -85,7 +85,7 @@ public class LibraryController : MonoBehaviour
 	/// but 76 units of spacing per row.
 	/// </summary>
 	public void AddItemToNOOwner(SpriteLibraryModel model) {
-		GameObject itemObject = Instantiate (noSpriteItem) as GameObject;
+		GameObject itemObject = Instantiate (noSpriteItem);
 		itemObject.transform.SetParent (no_owner.transform);
 		// Only this section's clones count, so its items start at the top and its rows are its own.
 		int index = items.FindAll (item => item.transform.parent == no_owner.transform).Count;

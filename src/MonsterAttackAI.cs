@@ -103,7 +103,7 @@ public class MonsterAttackAI : MonoBehaviour
         HP -= mValue;
 
         // The pop-up spawns at a fixed world spot on this side (x 1.0). The player's uses x -1.6.
-        GameObject mObject = (GameObject)Instantiate(popDamage, new Vector2(1.0f, 2.0f), Quaternion.identity);
+        GameObject mObject = Instantiate(popDamage, new Vector2(1.0f, 2.0f), Quaternion.identity);
         DamagePopup dp = mObject.GetComponent<DamagePopup>();
         dp.valueString = "-" + mValue.ToString();
 
@@ -168,7 +168,7 @@ public class MonsterAttackAI : MonoBehaviour
         // second later.
         isAction = true;
 
-        GameObject superAttack = Instantiate(gameController.enemySpineInfo.superAttackPrefab, Vector2.zero, Quaternion.identity) as GameObject;
+        GameObject superAttack = Instantiate(gameController.enemySpineInfo.superAttackPrefab, Vector2.zero, Quaternion.identity);
         SuperAttackController supAtk = superAttack.GetComponent<SuperAttackController>();
         // The handler unsubscribes itself, so it runs once per spawned object.
         supAtk.moveEnd += SuperAttackController_moveEnd;
@@ -251,7 +251,7 @@ public class MonsterAttackAI : MonoBehaviour
 
         // The effect is parented with unit local scale so it follows this fighter and matches its
         // size.
-        hitEffect = Instantiate(hitEffectPrefab, transform.position, Quaternion.identity) as GameObject;
+        hitEffect = Instantiate(hitEffectPrefab, transform.position, Quaternion.identity);
         hitEffect.transform.SetParent(transform);
         hitEffect.transform.localScale = Vector3.one;
 

@@ -180,7 +180,7 @@ public class PKListController : MonoBehaviour
 
 		private void AddSearchItemWithModel (PKListModel model)
 		{
-				GameObject _itemGO = GameObject.Instantiate (item) as GameObject;
+				GameObject _itemGO = GameObject.Instantiate (item);
 				_itemGO.transform.parent = searchContent.transform;
 				_itemGO.transform.localScale = new Vector3 (1, 1, 1);
 				_itemGO.transform.localPosition = new Vector3 (itemLocalPos.x, itemLocalPos.y - items.Count * itemHeight, 0);
@@ -200,7 +200,7 @@ public class PKListController : MonoBehaviour
 
 		private void AddItemWithModel (PKListModel model)
 		{
-				GameObject _itemGO = GameObject.Instantiate (item) as GameObject;
+				GameObject _itemGO = GameObject.Instantiate (item);
 				_itemGO.transform.parent = content.transform;
 				_itemGO.transform.localScale = new Vector3 (1, 1, 1);
 				_itemGO.transform.localPosition = new Vector3 (itemLocalPos.x, itemLocalPos.y - items.Count * itemHeight, 0);

@@ -10,7 +10,7 @@ public class PKLogInital : MonoBehaviour
 
     public void ShowLog ()
     {
-        GameObject obj = Instantiate (prefab, myCanvas.transform.position, Quaternion.identity) as GameObject;
+        GameObject obj = Instantiate (prefab, myCanvas.transform.position, Quaternion.identity);
         obj.transform.SetParent (myCanvas.transform);
         obj.transform.localScale = new Vector3 (1.5f, 1.5f, 1.5f);
         obj.transform.GetComponent<RectTransform> ().SetSiblingIndex (2);

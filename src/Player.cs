@@ -96,7 +96,7 @@ public class Player : MonoBehaviour
         HP -= mValue;
 
         // x -1.6 places the pop-up on the player's side.
-        GameObject mObject = (GameObject)Instantiate(popDamage, new Vector2(-1.6f, 2.0f), Quaternion.identity);
+        GameObject mObject = Instantiate(popDamage, new Vector2(-1.6f, 2.0f), Quaternion.identity);
 
         DamagePopup dp = mObject.GetComponent<DamagePopup>();
         dp.valueString = "-" + mValue.ToString();
@@ -214,7 +214,7 @@ public class Player : MonoBehaviour
         skeletonAnimation.AnimationName = "hit";
 
         // Parented with unit local scale so the effect follows and matches the fighter.
-        hitEffect = Instantiate(hitEffectPrefab, transform.position, Quaternion.identity) as GameObject;
+        hitEffect = Instantiate(hitEffectPrefab, transform.position, Quaternion.identity);
         hitEffect.transform.SetParent(transform);
         hitEffect.transform.localScale = Vector3.one;
 

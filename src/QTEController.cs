@@ -71,7 +71,7 @@ public class QTEController : MonoBehaviour {
 
         //BUtton
         if (PlayerPrefs.GetInt ("FirstStartQTEButtons") == 1) {
-            buttonsObj = Instantiate (QTE_ClickButtons, QTE.transform.position, Quaternion.identity) as GameObject;
+            buttonsObj = Instantiate (QTE_ClickButtons, QTE.transform.position, Quaternion.identity);
             buttonsObj.transform.SetParent (QTE.transform);
             buttonsObj.transform.localScale = Vector3.one;
             buttonsObj.GetComponent<RectTransform> ().offsetMax = new Vector2 (0, 0);
@@ -79,7 +79,7 @@ public class QTEController : MonoBehaviour {
             var buttonsController = buttonsObj.GetComponentInChildren< QTE_ButtonsController > (true);
             buttonsController.complete += QTE_ButtonsComplete;
         } else {
-            GameObject alert = Instantiate (alertView, transform.position, Quaternion.identity) as GameObject;
+            GameObject alert = Instantiate (alertView, transform.position, Quaternion.identity);
             alert.transform.SetParent (GameObject.Find ("Canvas").transform);
             alert.transform.localScale = Vector3.one;
             alert.GetComponent<AlertViewController> ().msg = "点中[蓝色]标记增加攻击力\n点中[红色]标记减少攻击力";

@@ -47,7 +47,7 @@ public class QTE_ButtonsController : MonoBehaviour
 
     void CreateButtons (GameObject prefab)
     {
-        GameObject btn = Instantiate (prefab, initalPosition.transform.position, initalPosition.transform.rotation) as GameObject;
+        GameObject btn = Instantiate (prefab, initalPosition.transform.position, initalPosition.transform.rotation);
         btn.transform.SetParent (initalPosition.transform.parent);
         btn.transform.localScale = Vector3.one;
         Buttons btns = btn.GetComponent<Buttons> ();

@@ -130,7 +130,7 @@ public class ResultController : MonoBehaviour
     public void ShowResultView (bool isWin)
     {
         resultView.SetActive (true);
-        GameObject obj = Instantiate (reusltPrefab, resultView.transform.position, Quaternion.identity) as GameObject;
+        GameObject obj = Instantiate (reusltPrefab, resultView.transform.position, Quaternion.identity);
         result = obj.GetComponent<ResultView> ();
         result.transform.SetParent (resultView.transform);
         result.transform.localScale = Vector3.one;
@@ -150,7 +150,7 @@ public class ResultController : MonoBehaviour
 
         for (int i=0; i<mySprites.Count; i++) {
             SpriteInfo info = mySprites [i] as SpriteInfo;
-            GameObject item = Instantiate (spritePrefab, result.levelUpView.transform.position, Quaternion.identity) as GameObject;
+            GameObject item = Instantiate (spritePrefab, result.levelUpView.transform.position, Quaternion.identity);
             var itemView = item.GetComponent<ResultSpriteItem> ();
             itemView.iconView.sprite = info.iconImg;
             itemView.titleView.text = info.level.ToString () + "级";

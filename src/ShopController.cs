@@ -177,7 +177,7 @@ public class ShopController : MonoBehaviour
         item.transform.Find("bg").Find("Slider").Find("Text").GetComponent<Text>().text = own_sprite_num + "/" + need_sprite_num;
         items.Add(item);
         // Ceiling division into rows of three: 7 items make 2 + 1 = 3 rows.
-        int rowCount = (items.Count) / 3 + ((items.Count) % 3 != 0 ? 1 : 0);
+        int rowCount = items.Count / 3 + (items.Count % 3 != 0 ? 1 : 0);
         // Grows only once the rows would exceed the original height; each row is given its item
         // height plus a 50-unit gap.
         if (contentSize.y <= rowCount * (spriteItemHeight + 50))
@@ -208,7 +208,7 @@ public class ShopController : MonoBehaviour
         StartCoroutine(IGetTexture(item.transform.Find("bg").Find("icon").gameObject, img_url));
 
         items.Add(item);
-        int rowCount = (items.Count) / 3 + ((items.Count) % 3 != 0 ? 1 : 0);
+        int rowCount = items.Count / 3 + (items.Count % 3 != 0 ? 1 : 0);
         // Same row rule as for sprites, but measured with the ball cell height.
         if (contentSize.y <= rowCount * (ballItemHeight + 50))
         {
@@ -238,7 +238,7 @@ public class ShopController : MonoBehaviour
         StartCoroutine(IGetTexture(item.transform.Find("bg").Find("icon").gameObject, box_image_url));
 
         items.Add(item);
-        int rowCount = (items.Count) / 3 + ((items.Count) % 3 != 0 ? 1 : 0);
+        int rowCount = items.Count / 3 + (items.Count % 3 != 0 ? 1 : 0);
         // Same row rule as for sprites, but measured with the box cell height.
         if (contentSize.y <= rowCount * (boxItemHeight + 50))
         {

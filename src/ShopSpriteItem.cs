@@ -113,7 +113,7 @@ public class ShopSpriteItem : MonoBehaviour {
         string code = jd["code"].ToString();
         if (code == "200")
         {
-            sliderView.GetComponent<Slider>().maxValue = (float.Parse(needCount));
+            sliderView.GetComponent<Slider>().maxValue = float.Parse(needCount);
             // Increments the local count without a server value. 3 owned of 10 becomes 4/10, and
             // the saved copy keeps the next purchase in step.
             sliderView.GetComponent<Slider>().value = (current += 1);

@@ -18,7 +18,7 @@ public class SpriteLibraryDetailController : MonoBehaviour {
 	/// </summary>
 	public void ShowDetail(SpriteLibraryModel model) {
 		this.model = model;
-		detailObject = Instantiate (detailPrefab, myCanvas.transform.position, Quaternion.identity) as GameObject;
+		detailObject = Instantiate (detailPrefab, myCanvas.transform.position, Quaternion.identity);
 		detailObject.transform.SetParent (myCanvas.transform);
 		detailObject.transform.localScale = new Vector3 (1.5f, 1.5f, 1.5f);
 		detailObject.GetComponent<RectTransform> ().offsetMax = new Vector2(0f, -1800f);
