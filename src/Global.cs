@@ -133,9 +133,9 @@ public class Global {
 
 	public static IEnumerator getSession() {
 		Dictionary<string, string> headers = new Dictionary<string, string>();
-		if (PlayerPrefs.GetString("cookie").Length != 0) {
+		if (PlayerPrefs.GetString(cookie).Length != 0) {
 			Debug.Log("have cookie");
-			headers.Add("Cookie", PlayerPrefs.GetString("cookie"));
+			headers.Add("Cookie", PlayerPrefs.GetString(cookie));
 		}
 
 		// Giving WWW a body, even one zero byte, makes it send a POST instead of a GET.
@@ -166,7 +166,7 @@ public class Global {
 					string[] ss = s.Split(';');
 					string key = ss[0];
 
-					PlayerPrefs.SetString("cookie", key);
+					PlayerPrefs.SetString(cookie, key);
 					Debug.Log("-------saveSession------    " + key);
 				}
 			}
@@ -178,8 +178,8 @@ public class Global {
 	/// </summary>
 	public static Dictionary<string, string> cookieHeader() {
 		Dictionary<string, string> headers = new Dictionary<string, string>();
-		if (PlayerPrefs.GetString("cookie").Length != 0) {
-			headers.Add("Cookie", PlayerPrefs.GetString("cookie"));
+		if (PlayerPrefs.GetString(cookie).Length != 0) {
+			headers.Add("Cookie", PlayerPrefs.GetString(cookie));
 		}
 		else {
 			Debug.Log("not cookie");
@@ -192,8 +192,8 @@ public class Global {
 	/// stay.
 	/// </summary>
 	public static void cookieIsEmptyLogout() {
-		PlayerPrefs.SetString("avatar", string.Empty);
-		PlayerPrefs.SetString("cookie", string.Empty);
+		PlayerPrefs.SetString(avatar, string.Empty);
+		PlayerPrefs.SetString(cookie, string.Empty);
 		SceneManager.LoadScene ("login");
 	}
 
