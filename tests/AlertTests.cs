@@ -6,7 +6,7 @@ public class AlertTests {
 	public AlertTests() { Stage.Reset(); }
 
 	[Fact]
-	public void J12_ShowAlertViewIsGoneAfterASecond() {
+	public void ShowAlertViewIsGoneAfterASecond() {
 		Global.ShowAlertView("title", "hello");
 		Host.Frame();
 		Assert.Equal("hello", Stage.LastAlert);
@@ -15,7 +15,7 @@ public class AlertTests {
 	}
 
 	[Fact]
-	public void J12_AlertWithButtonStaysUntilClosed() {
+	public void AlertWithButtonStaysUntilClosed() {
 		GameObject alert = Global.ShowAlertViewWithButton("标题", "内容");
 		Host.Run(3f);
 		AlertViewController view = alert.GetComponent<AlertViewController>();
@@ -27,7 +27,7 @@ public class AlertTests {
 	}
 
 	[Fact]
-	public void J12_LoadingViewShowsTitleAndMessage() {
+	public void LoadingViewShowsTitleAndMessage() {
 		GameObject view = Global.ShowLoadingView("请稍候", "正在登录");
 		Host.Run(3f);
 		Assert.Equal("请稍候", view.GetComponent<AlertViewController>().titleLabel.GetComponent<Text>().text);
@@ -37,7 +37,7 @@ public class AlertTests {
 	}
 
 	[Fact]
-	public void J13_AboutCyclesItsImagesAndWraps() {
+	public void AboutCyclesItsImagesAndWraps() {
 		AboutController about = Stage.Add<AboutController>("About");
 		about.content = Stage.Add<Image>("content").gameObject;
 		about.imgs = new[] { Stage.Sprite("a"), Stage.Sprite("b"), Stage.Sprite("c") };

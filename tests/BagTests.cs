@@ -40,7 +40,7 @@ public class BagTests {
 	}
 
 	[Fact]
-	public void J22_BagListsBallAndGearsAndTheBallGoesToScan() {
+	public void BagListsBallAndGearsAndTheBallGoesToScan() {
 		Stage.Offline(() => Bag(), nameof(Global.bag_show_url));
 		Assert.False(Stage.Loading);
 		Stage.SignIn();
@@ -62,7 +62,7 @@ public class BagTests {
 	}
 
 	[Fact]
-	public void J23_GearsSynthesizeWhenEnoughElseTheServerSaysWhatIsMissing() {
+	public void GearsSynthesizeWhenEnoughElseTheServerSaysWhatIsMissing() {
 		Stage.SignIn();
 		BagItemInfo[] rows = Rows(Bag());
 		rows[2].ButtonDidClick();
@@ -82,7 +82,7 @@ public class BagTests {
 	}
 
 	[Fact]
-	public void J24_BadgesShowTheirIconsAndOpenTheirDescription() {
+	public void BadgesShowTheirIconsAndOpenTheirDescription() {
 		Stage.SignIn();
 		GameObject badge = Stage.Prefab("badge");
 		badge.AddComponent<Image>();

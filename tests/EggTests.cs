@@ -45,7 +45,7 @@ public class EggTests {
 	}
 
 	[Fact]
-	public void J25_EggsShowTheirStateAndOneAtATimeHatches() {
+	public void EggsShowTheirStateAndOneAtATimeHatches() {
 		Stage.SignIn();
 		BoxListController list = List();
 		BoxDetail[] t = Tiles(list);
@@ -110,7 +110,7 @@ public class EggTests {
 	}
 
 	[Fact]
-	public void J26_AHatchedEggOpensIntoItsReward() {
+	public void AHatchedEggOpensIntoItsReward() {
 		Stage.SignIn();
 		OpenBoxController open = null;
 		Sprite[] cards = { Stage.Sprite("火焰狐"), Stage.Sprite("疾风鹰") }, bgs = { Stage.Sprite("b1"), Stage.Sprite("b2") };

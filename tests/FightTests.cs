@@ -27,7 +27,7 @@ public class FightTests {
 		return b;
 	}
 
-	// The teams as J34 keeps them: the opponent's (and the server's sign) from InitalEnemyController, ours in StartGame's statics.
+	// The teams as the PreparePK screen keeps them: the opponent's (and the server's sign) from InitalEnemyController, ours in StartGame's statics.
 	static void Teams() {
 		Stage.SignIn();
 		PlayerPrefs.SetString(Global.fight_enemy_id, "2");
@@ -175,7 +175,7 @@ public class FightTests {
 	}
 
 	[Fact]
-	public void J36_IntroThenBallsThenTheFirstCreatures() {
+	public void IntroThenBallsThenTheFirstCreatures() {
 		Build();
 		Host.Frame();
 		Assert.Equal("小霞", bc.enemyName.text);
@@ -198,7 +198,7 @@ public class FightTests {
 	}
 
 	[Fact]
-	public void J37_TurnsDamageByTypeAndTheFaintedAreReplaced() {
+	public void TurnsDamageByTypeAndTheFaintedAreReplaced() {
 		Ready();
 		int hp = g.enemyScript.HP, roll = Roll(g.playerScript.normalAttack);
 		g.PlayerNormalAttack();
@@ -233,7 +233,7 @@ public class FightTests {
 	}
 
 	[Fact]
-	public void J38_QTEFirstExplainsThenTapsSetTheMultiplier() {
+	public void QTEFirstExplainsThenTapsSetTheMultiplier() {
 		Ready();
 		g.playerScript.energy = 5;
 		Host.Frame();
@@ -260,7 +260,7 @@ public class FightTests {
 	}
 
 	[Fact]
-	public void J38_OnceExplainedTimeRunsOutAndTheNextSpecialAttackWorksToo() {
+	public void OnceExplainedTimeRunsOutAndTheNextSpecialAttackWorksToo() {
 		Ready();
 		Image veil = I(qc.QTE);
 		PlayerPrefs.SetInt("FirstStartQTEButtons", 1);
@@ -287,7 +287,7 @@ public class FightTests {
 	}
 
 	[Fact]
-	public void J39_ARankedWinIsSignedAndEachCardBarMovesUp() {
+	public void ARankedWinIsSignedAndEachCardBarMovesUp() {
 		Ready();
 		int fights = World.Data.Fights.Count;
 		RunOut(true);
@@ -311,7 +311,7 @@ public class FightTests {
 	}
 
 	[Fact]
-	public void J39_LossFriendlyFightAndWrongSign() {
+	public void LossFriendlyFightAndWrongSign() {
 		Ready();
 		RunOut(false);
 		ResultView view = Result();

@@ -105,7 +105,7 @@ public class LibraryTests {
 	}
 
 	[Fact]
-	public void J14_LibraryListsCreaturesAndSelectsOne() {
+	public void LibraryListsCreaturesAndSelectsOne() {
 		Open();
 		SpriteLibraryItem[] mine = Items(lib.owner), others = Items(lib.no_owner);
 		Assert.Equal("已获得精灵: 5", lib.bottomInfo.GetComponent<Text>().text);
@@ -144,7 +144,7 @@ public class LibraryTests {
 	}
 
 	[Fact]
-	public void J15_DetailShowsTheModelSlidesInAndOut() {
+	public void DetailShowsTheModelSlidesInAndOut() {
 		Open();
 		SpriteLibraryItem fox = Items(lib.owner)[0];
 		fox.itemDidClick();
@@ -192,7 +192,7 @@ public class LibraryTests {
 	}
 
 	[Fact]
-	public void J16_UpgradeScreenRaisesTheLevelAndReturns() {
+	public void UpgradeScreenRaisesTheLevelAndReturns() {
 		Open();
 		Items(lib.owner)[0].UpdateSprite();
 		Stage.Wait(() => Stage.Scene == "UpdateSprite");

@@ -44,7 +44,7 @@ public class LoginTests {
 	static string Cookie { get { return PlayerPrefs.GetString(Global.cookie); } }
 
 	[Fact]
-	public void J1_PhoneLoginOpensMainWithThePlayer() {
+	public void PhoneLoginOpensMainWithThePlayer() {
 		Load("login");
 		Click("13800000000", "123456");
 		Assert.Equal("正在加载...", Stage.Alerts.Single().msg);
@@ -57,7 +57,7 @@ public class LoginTests {
 	}
 
 	[Fact]
-	public void J1_AnEmptyFieldSendsNothingAndAWrongPasswordAlerts() {
+	public void AnEmptyFieldSendsNothingAndAWrongPasswordAlerts() {
 		Load("login");
 		Click("13800000000", "");
 		Host.Run(0.5f);
@@ -72,7 +72,7 @@ public class LoginTests {
 	}
 
 	[Fact]
-	public void J2_QqLoginNeedsTheDevicesAccountKnownToTheServer() {
+	public void QqLoginNeedsTheDevicesAccountKnownToTheServer() {
 		Load("login");
 		login.qqGetInfo();
 		Stage.Wait(() => Alert("第三方授权登录失败"));
@@ -88,7 +88,7 @@ public class LoginTests {
 	}
 
 	[Fact]
-	public void J3_WechatButtonOnlyWithWechatThenItsLogin() {
+	public void WechatButtonOnlyWithWechatThenItsLogin() {
 		Load("login");
 		Assert.False(wechatBtn.activeSelf);
 		ShareSDK.DeviceAccounts[PlatformType.WeChat] = new Hashtable { { "unionid", "WX-UNIONID-NOBODY" } };
@@ -104,7 +104,7 @@ public class LoginTests {
 	}
 
 	[Fact]
-	public void J4_GuestGetsALimitedMainAndSkipsLoginNextTime() {
+	public void GuestGetsALimitedMainAndSkipsLoginNextTime() {
 		Load("login");
 		login.freeLogin();
 		Host.Frame();
@@ -128,7 +128,7 @@ public class LoginTests {
 	}
 
 	[Fact]
-	public void J5_VersionCheckAtLoginAndMain() {
+	public void VersionCheckAtLoginAndMain() {
 		string kept = Global.version;
 		try {
 			Assert.Equal(new[] { "loading:" + MustUpdate }, VersionAlerts("1.3.9", "login"));
@@ -143,7 +143,7 @@ public class LoginTests {
 	}
 
 	[Fact]
-	public void J8_GetSessionSavesTheCookieTheServerSet() {
+	public void GetSessionSavesTheCookieTheServerSet() {
 		MonoBehaviour runner = Stage.Add<ShareSDK>("runner");
 		runner.StartCoroutine(Global.getSession());
 		Stage.Wait(() => Cookie != "");

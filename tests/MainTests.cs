@@ -32,7 +32,7 @@ public class MainTests {
 	}
 
 	[Fact]
-	public void J9_MainShowsAvatarAndNicknameAndLogsOut() {
+	public void MainShowsAvatarAndNicknameAndLogsOut() {
 		Stage.SignIn();
 		PlayerPrefs.SetString(Global.avatar, Server.Address + "/img/avatar1.png");
 		PlayerPrefs.SetString(Global.nickname, "小智");
@@ -49,7 +49,7 @@ public class MainTests {
 	}
 
 	[Fact]
-	public void J9_WithoutCookieMainClearsPrefsAndGoesToLogin() {
+	public void WithoutCookieMainClearsPrefsAndGoesToLogin() {
 		PlayerPrefs.SetString(Global.nickname, "小智");
 		Stage.MainScene();
 		Host.Frame();
@@ -58,7 +58,7 @@ public class MainTests {
 	}
 
 	[Fact]
-	public void J10_TopBarShowsServerBalancesAndGetMoreAlertsClose() {
+	public void TopBarShowsServerBalancesAndGetMoreAlertsClose() {
 		Stage.SignIn();
 		UpdateTopInfo top = Top();
 		Stage.Wait(() => Label(top.gold) != "");
@@ -79,7 +79,7 @@ public class MainTests {
 	}
 
 	[Fact]
-	public void J10_StaleCookieLogsOutButGuestStays() {
+	public void StaleCookieLogsOutButGuestStays() {
 		PlayerPrefs.SetString(Global.cookie, "free");
 		Top();
 		Stage.Wait(() => Host.Logs.Exists(l => l.StartsWith("text=")));
@@ -95,7 +95,7 @@ public class MainTests {
 	}
 
 	[Fact]
-	public void J11_AsyncSwitchGoesThroughLoadingSceneAfterTheClip() {
+	public void AsyncSwitchGoesThroughLoadingSceneAfterTheClip() {
 		string[] tips = { "tip one", "tip two" };
 		Text tip = null;
 		Host.RegisterScene("LoadingScene", () => {
@@ -117,7 +117,7 @@ public class MainTests {
 	}
 
 	[Fact]
-	public void J11_EachActionWaitsForItsClipAndNoneRunsWithoutAudio() {
+	public void EachActionWaitsForItsClipAndNoneRunsWithoutAudio() {
 		LoadNewScene silent = Loader(false);
 		silent.OnStartGame("Shop");
 		silent.OnStartGameAsync("Shop");
@@ -144,7 +144,7 @@ public class MainTests {
 	}
 
 	[Fact]
-	public void J43_GradientColoursByHeightUnlessDisabled() {
+	public void GradientColoursByHeightUnlessDisabled() {
 		Gradient gradient = Stage.Add<Gradient>("Text");
 		gradient.bottomColor = new Color32(0, 0, 0, 255);
 		gradient.topColor = new Color32(200, 100, 50, 255);
@@ -160,7 +160,7 @@ public class MainTests {
 	}
 
 	[Fact]
-	public void J44_BGScrollerMovesAndWrapsEitherWay() {
+	public void BGScrollerMovesAndWrapsEitherWay() {
 		BGScroller left = Stage.Add<BGScroller>("left"), right = Stage.Add<BGScroller>("right");
 		left.transform.position = right.transform.position = new Vector3(1, 2, 3);
 		left.scrollSpeed = right.scrollSpeed = 2;
@@ -176,7 +176,7 @@ public class MainTests {
 	}
 
 	[Fact]
-	public void J44_UIDepthSetsTheSortingOrder() {
+	public void UIDepthSetsTheSortingOrder() {
 		UIDepth ui = Stage.Add<UIDepth>("ui");
 		ui.order = 7;
 		UIDepth world = Stage.Add<UIDepth>("world");
@@ -192,7 +192,7 @@ public class MainTests {
 	}
 
 	[Fact]
-	public void J44_ButtonAudioDoesNotRestartAPlayingClip() {
+	public void ButtonAudioDoesNotRestartAPlayingClip() {
 		ButtonAudio button = Stage.Add<ButtonAudio>("button");
 		AudioSource audio = Stage.Audio(button.gameObject);
 		Host.Frame();
@@ -206,7 +206,7 @@ public class MainTests {
 	}
 
 	[Fact]
-	public void J44_ScrollPageTipsShowsOnlyUntilDone() {
+	public void ScrollPageTipsShowsOnlyUntilDone() {
 		ScrollPageTips tips = Stage.Add<ScrollPageTips>("tips");
 		tips.hands = Stage.Obj("hands", tips.gameObject);
 		Host.Run(1f);

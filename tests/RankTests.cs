@@ -50,7 +50,7 @@ public class RankTests {
 	}
 
 	[Fact]
-	public void J32_RankingListsPlayersAndSearches() {
+	public void RankingListsPlayersAndSearches() {
 		PKListController list = List();
 		PKListUserItem[] rows = Rows(list.content);
 		Assert.Equal(new[] { "1 小霞 900 normal", "2 小智 840 self", "3 小刚 950 normal" },
@@ -78,7 +78,7 @@ public class RankTests {
 	}
 
 	[Fact]
-	public void J33_ChallengeKeepsOpponentForPreparePK() {
+	public void ChallengeKeepsOpponentForPreparePK() {
 		PKListController list = List();
 		Search(list, "刚");
 		Rows(list.searchContent)[0].ItemDidClick();
@@ -105,7 +105,7 @@ public class RankTests {
 	}
 
 	[Fact]
-	public void J34_PrepareShowsEnemyTeamAndStartsWithThree() {
+	public void PrepareShowsEnemyTeamAndStartsWithThree() {
 		Stage.SignIn();
 		PlayerPrefs.SetString(Global.fight_enemy_id, "2");
 		PlayerPrefs.SetString(Global.fight_enemy_name, "小霞");
@@ -156,7 +156,7 @@ public class RankTests {
 	}
 
 	[Fact]
-	public void J34_PrepareOfflineEndsWithoutLoadingViews() {
+	public void PrepareOfflineEndsWithoutLoadingViews() {
 		Stage.Lookups();
 		Stage.Offline(() => {
 			Stage.Add<InitalPlayerController>("InitalPlayerController").item = Stage.Prefab("card");
@@ -176,7 +176,7 @@ public class RankTests {
 	}
 
 	[Fact]
-	public void J35_DropdownChoicesBecomeTheTeamsAndFightLoads() {
+	public void DropdownChoicesBecomeTheTeamsAndFightLoads() {
 		ChooseSpriteController choose = Stage.Add<ChooseSpriteController>("ChooseSpriteController");
 		choose.enemyNameObject = Drops(0, "火焰狐", "水灵龟", "青叶兔");
 		choose.enemyLevelObject = Drops(1, "1", "5", "10");
@@ -227,7 +227,7 @@ public class RankTests {
 	}
 
 	[Fact]
-	public void J40_FightLogListsFightsAndSlidesInAndOut() {
+	public void FightLogListsFightsAndSlidesInAndOut() {
 		PKLogController log = Log();
 		Stage.Wait(() => log.content.transform.childCount == 2);
 		PKLogItem[] rows = log.content.GetComponentsInChildren<PKLogItem>();
@@ -267,7 +267,7 @@ public class RankTests {
 	}
 
 	[Fact]
-	public void J40_PlayerWithoutFightsSeesWithoutLog() {
+	public void PlayerWithoutFightsSeesWithoutLog() {
 		PKLogController log = Log("mailuser", "222222");
 		Stage.Wait(() => log.withoutLog.activeSelf);
 		Assert.Equal(0, log.content.transform.childCount);

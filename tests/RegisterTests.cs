@@ -30,7 +30,7 @@ public class RegisterTests {
 	}
 
 	[Fact]
-	public void J6_RegisterWithTheSentCodeThenLogIn() {
+	public void RegisterWithTheSentCodeThenLogIn() {
 		RegisterController register = Stage.Add<RegisterController>("register");
 		register.loginPanel = Stage.Obj("loginPanel");
 		register.registerPanel = Stage.Obj("registerPanel");
@@ -67,7 +67,7 @@ public class RegisterTests {
 	}
 
 	[Fact]
-	public void J6_CountdownAndTheRegisteredNumberEndingTheLock() {
+	public void CountdownAndTheRegisteredNumberEndingTheLock() {
 		RegisterController register = Stage.Add<RegisterController>("register");
 		register.getCodeButton = CodeButton(null).gameObject;
 		register.phoneNumberLabel = Field("phone", null);
@@ -126,7 +126,7 @@ public class RegisterTests {
 	}
 
 	[Fact]
-	public void J7_RecoverThePasswordInThreeStepsThenLogIn() {
+	public void RecoverThePasswordInThreeStepsThenLogIn() {
 		Recovery r = RecoveryPanel();
 		r.input.inputField.text = "13800000000";
 		r.input.NextStep();
@@ -155,7 +155,7 @@ public class RegisterTests {
 	}
 
 	[Fact]
-	public void J7_EmptyOrBadInputsAlertAndSendNothing() {
+	public void EmptyOrBadInputsAlertAndSendNothing() {
 		Recovery r = RecoveryPanel();
 		r.input.NextStep();
 		r.check.NextStep();
@@ -170,7 +170,7 @@ public class RegisterTests {
 	}
 
 	[Fact]
-	public void J7_EmailOnlyGetsTheEmailCodeAndNoContactGetsHelp() {
+	public void EmailOnlyGetsTheEmailCodeAndNoContactGetsHelp() {
 		Recovery r = RecoveryPanel();
 		r.input.inputField.text = "mailuser";
 		r.input.NextStep();
@@ -188,7 +188,7 @@ public class RegisterTests {
 	}
 
 	[Fact]
-	public void J7_NetworkErrorsAlertAndKeepTheStep() {
+	public void NetworkErrorsAlertAndKeepTheStep() {
 		Recovery r = RecoveryPanel();
 		r.input.inputField.text = "13800000000";
 		Stage.Offline(r.input.NextStep, nameof(Global.reset_getAccount_url));

@@ -48,7 +48,7 @@ public class ScanTests {
 	bool In(string state) { return anim.GetCurrentAnimatorStateInfo(0).IsName(state); }
 
 	[Fact]
-	public void J27_ArrowsLeadToTheCreatureAndHoldingCatchesIt() {
+	public void ArrowsLeadToTheCreatureAndHoldingCatchesIt() {
 		Stage.SignIn();
 		Scan(0);
 		Assert.Equal("你的设备不支持陀螺仪,不能捕捉精灵.\n但是你可以使用方向键控制", Stage.LastAlert);
@@ -79,7 +79,7 @@ public class ScanTests {
 	}
 
 	[Fact]
-	public void J27_WithAGyroscopeTheCameraFollowsTheDevice() {
+	public void WithAGyroscopeTheCameraFollowsTheDevice() {
 		Stage.SignIn();
 		Scan(0, true);
 		Assert.Empty(Stage.Alerts);
@@ -91,7 +91,7 @@ public class ScanTests {
 	}
 
 	[Fact]
-	public void J27_AFailedDrawPlaysFailureOnceAndLoadsScanFailure() {
+	public void AFailedDrawPlaysFailureOnceAndLoadsScanFailure() {
 		Stage.SignIn();
 		Scan(0.99);
 		Stage.Wait(() => Balls == "x5");
@@ -105,7 +105,7 @@ public class ScanTests {
 	}
 
 	[Fact]
-	public void J27_WithoutBallsTouchAlertsAndCatchesNothing() {
+	public void WithoutBallsTouchAlertsAndCatchesNothing() {
 		Stage.SignIn("13800000002", "111111");
 		Scan(0);
 		Stage.Wait(() => Balls == "x0");
@@ -118,7 +118,7 @@ public class ScanTests {
 	}
 
 	[Fact]
-	public void J27_WithoutSpriteDataTouchCatchesNothing() {
+	public void WithoutSpriteDataTouchCatchesNothing() {
 		Stage.SignIn();
 		Stage.Offline(() => Scan(0), nameof(Global.scan_show_sprite_url));
 		pick.touchFunc();
@@ -127,14 +127,14 @@ public class ScanTests {
 	}
 
 	[Fact]
-	public void J27_WithoutASessionTheScanGoesToLogin() {
+	public void WithoutASessionTheScanGoesToLogin() {
 		Scan(0);
 		Stage.Wait(() => Stage.Scene == "login");
 		Assert.Equal("", PlayerPrefs.GetString(Global.cookie));
 	}
 
 	[Fact]
-	public void J28_SuccessShowsTheCardOnceAndTheAlertsGoWhereTheySay() {
+	public void SuccessShowsTheCardOnceAndTheAlertsGoWhereTheySay() {
 		PlayerPrefs.SetString(Global.catch_sprite_url, Server.Address + "/img/sprite/1/card.png");
 		pickerSuccess success = Stage.Add<pickerSuccess>("success");
 		Image icon = Stage.Add<Image>("icon");
@@ -164,7 +164,7 @@ public class ScanTests {
 	}
 
 	[Fact]
-	public void J29_ScreenshotIsSavedAndTold() {
+	public void ScreenshotIsSavedAndTold() {
 		Stage.Add<Takephoto>("photo").screenshot();
 		Host.Run(0.3f);
 		Assert.True(File.Exists(ScreenshotManager.LastSavedPath));
@@ -172,7 +172,7 @@ public class ScanTests {
 	}
 
 	[Fact]
-	public void J30_ShareReportsItsResultAndItIsPrinted() {
+	public void ShareReportsItsResultAndItIsPrinted() {
 		GameObject go = Stage.Obj("share");
 		go.AddComponent<cn.sharesdk.unity3d.ShareSDK>();
 		ShareSDKController share = go.AddComponent<ShareSDKController>();

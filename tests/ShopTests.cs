@@ -86,7 +86,7 @@ public class ShopTests {
 	}
 
 	[Fact]
-	public void J17_ShopListsEveryOfferInItsCell() {
+	public void ShopListsEveryOfferInItsCell() {
 		Transform c = Open();
 		Assert.Empty(Stage.Alerts);
 		Assert.Equal("火焰狐 水灵龟 疾风鹰 贝塔2 源码球小包 源码球大包 普通源码蛋 稀有源码蛋 传说源码蛋", string.Join(" ",
@@ -103,7 +103,7 @@ public class ShopTests {
 	}
 
 	[Fact]
-	public void J18_SpriteCellSelectsAndBuysOneCard() {
+	public void SpriteCellSelectsAndBuysOneCard() {
 		Transform c = Open();
 		ShopSpriteItem fox = c.GetChild(0).GetComponent<ShopSpriteItem>(), turtle = c.GetChild(1).GetComponent<ShopSpriteItem>();
 		turtle.itemDidClick();
@@ -129,7 +129,7 @@ public class ShopTests {
 	}
 
 	[Fact]
-	public void J19_BallCellOpensItsDialogAndBuysBundlesUntilGoldIsShort() {
+	public void BallCellOpensItsDialogAndBuysBundlesUntilGoldIsShort() {
 		Transform c = Open();
 		c.GetChild(5).GetComponent<ShopBallItem>().itemDidClick();
 		BallBuyViewController v = shop.buyBallView.GetComponent<BallBuyViewController>();
@@ -151,7 +151,7 @@ public class ShopTests {
 	}
 
 	[Fact]
-	public void J20_BoxCellOpensItsDialogAndBuysAnEggWithGems() {
+	public void BoxCellOpensItsDialogAndBuysAnEggWithGems() {
 		Transform c = Open();
 		c.GetChild(6).GetComponent<ShopBoxItem>().itemDidClick();
 		boxBuyViewController v = shop.buyBoxView.GetComponent<boxBuyViewController>();
@@ -169,7 +169,7 @@ public class ShopTests {
 	}
 
 	[Fact]
-	public void J21_CreatureDialogBuysACardOrShowsItsError() {
+	public void CreatureDialogBuysACardOrShowsItsError() {
 		SignIn();
 		SpriteBuyViewController v = View<SpriteBuyViewController>();
 		v.gameObject.SetActive(true);

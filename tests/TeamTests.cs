@@ -30,7 +30,7 @@ public class TeamTests {
 	}
 
 	[Fact]
-	public void J31_TeamScreenDragsCardsIntoSlotsAndSaves() {
+	public void TeamScreenDragsCardsIntoSlotsAndSaves() {
 		OurCampController camp = Camp();
 		GameObject[] slots = camp.fightSpriteGrid;
 		Text power = camp.powerLabel.GetComponent<Text>();
@@ -77,7 +77,7 @@ public class TeamTests {
 	}
 
 	[Fact]
-	public void J31_NetworkErrorsEndLoadingAndSavingWithAMessage() {
+	public void NetworkErrorsEndLoadingAndSavingWithAMessage() {
 		Stage.Offline(() => Camp(false), nameof(Global.library_get_sprite));
 		Assert.Equal("网络出现异常", Stage.AlertShown());
 		Stage.Reset();
@@ -90,7 +90,7 @@ public class TeamTests {
 	}
 
 	[Fact]
-	public void J31_CreaturesBeyondThreePagesAreListedToo() {
+	public void CreaturesBeyondThreePagesAreListedToo() {
 		lock (GameServer.World.Gate) GameServer.World.PlayerById(1).Sprites.AddRange(Enumerable.Range(0, 24).Select(i => new GameServer.OwnedCreature { SpriteId = 5 }));
 		Camp();
 		Assert.Equal(25, GameObject.FindGameObjectsWithTag("DragGrid").Sum(g => g.GetComponentsInChildren<OurCampItem>().Length));

@@ -39,7 +39,7 @@ public class VuforiaTests {
 	}
 
 	[Fact]
-	public void J41_CodeBoxShowsContentWhileTrackedAndIdlesWhenLost() {
+	public void CodeBoxShowsContentWhileTrackedAndIdlesWhenLost() {
 		GameObject sprite = Stage.Obj("sprite");
 		Animator animator = Animated(sprite);
 		TrackableBehaviour marker = Marker<CodeBoxTrackableEventHandler>(sprite);
@@ -58,7 +58,7 @@ public class VuforiaTests {
 	}
 
 	[Fact]
-	public void J41_CodeBoxEnteringTheTriggerPlaysAndLeavingIdles() {
+	public void CodeBoxEnteringTheTriggerPlaysAndLeavingIdles() {
 		GameObject box = Stage.Obj("spriteBox");
 		box.AddComponent<BoxCollider>();
 		box.AddComponent<CodeBoxSpriteMoveController>();
@@ -76,7 +76,7 @@ public class VuforiaTests {
 	}
 
 	[Fact]
-	public void J41_EachSpecialEffectCallAddsOneEffectUnderThePoint() {
+	public void EachSpecialEffectCallAddsOneEffectUnderThePoint() {
 		CodeBoxSpecialEffect effects = Stage.Add<CodeBoxSpecialEffect>("effects");
 		effects.initalPoint = Stage.Obj("point").transform;
 		effects.specialEffects = Stage.Prefab("spark");
@@ -87,7 +87,7 @@ public class VuforiaTests {
 	}
 
 	[Fact]
-	public void J42_WireframeHandlerShowsContentOnlyWhileDetectedOrTracked() {
+	public void WireframeHandlerShowsContentOnlyWhileDetectedOrTracked() {
 		TrackableBehaviour marker = Marker<WireframeTrackableEventHandler>(Stage.Obj("content"));
 		marker.SetStatus(TrackableBehaviour.Status.DETECTED);
 		Assert.True(AllOn(marker, true));
@@ -100,7 +100,7 @@ public class VuforiaTests {
 	}
 
 	[Fact]
-	public void J42_TurnOffAndMaskOutBehavioursStripAndMaskTheContent() {
+	public void TurnOffAndMaskOutBehavioursStripAndMaskTheContent() {
 		GameObject turnOff = Stage.Obj("turnOff");
 		turnOff.AddComponent<MeshRenderer>();
 		turnOff.AddComponent<MeshFilter>();
@@ -126,7 +126,7 @@ public class VuforiaTests {
 	}
 
 	[Fact]
-	public void J42_VuforiaBehaviourPicksThePlayerForThePlatform() {
+	public void VuforiaBehaviourPicksThePlayerForThePlatform() {
 		foreach (RuntimePlatform platform in new[] { RuntimePlatform.Android, RuntimePlatform.IPhonePlayer, RuntimePlatform.LinuxPlayer }) {
 			Stage.Reset();
 			Application.platform = platform;
