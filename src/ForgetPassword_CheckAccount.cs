@@ -6,12 +6,12 @@ using LitJson;
 
 //检查账户
 
+/// <summary>
+/// Second recovery step: sends a code to the bound phone or e-mail and checks what the user
+/// types.
+/// </summary>
 public class ForgetPassword_CheckAccount : MonoBehaviour {
 
-	/// <summary>
-	/// Second recovery step: sends a code to the bound phone or e-mail and checks what the user
-	/// types.
-	/// </summary>
 	public Button getCodeButton;
 	public InputField inputField;
 	public Text numberTextView;

@@ -6,11 +6,11 @@ using LitJson;
 
 //输入手机号开始
 
+/// <summary>
+/// First recovery step: looks up the typed account to find where a code can be sent.
+/// </summary>
 public class ForgetPassword_InputAccount : MonoBehaviour {
 
-	/// <summary>
-	/// First recovery step: looks up the typed account to find where a code can be sent.
-	/// </summary>
 	public InputField inputField;
 	public GameObject forgetPassword;
 
