@@ -62,13 +62,13 @@ public class OpenBoxController : MonoBehaviour {
         
         video_type=int.Parse(PlayerPrefs.GetString(Global.openBox_video_type));
         movieName = movies[video_type-1] +".mp4";
-		StartCoroutine(PlayLogoVedio());
+		StartCoroutine(PlayLogoVideo());
 
 	}
 	
 
 
-	IEnumerator PlayLogoVedio()
+	IEnumerator PlayLogoVideo()
 	{
 	
 			Handheld.PlayFullScreenMovie (movieName, Color.clear, FullScreenMovieControlMode.Hidden, FullScreenMovieScalingMode.AspectFill);
